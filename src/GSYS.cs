@@ -1,5 +1,5 @@
 using Globals;
-using SoundLibrary;
+using Slb;
 using System;
 using System.Threading;
 using UnityEngine;

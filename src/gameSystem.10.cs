@@ -179,7 +179,7 @@ private void draw_req_effect_sub(int mode, int z_mode, int idx)
 			sta_idx = req_chk_buff[i][1];
 			if (img_req_data[sta_idx][0] != -1 && img_req_data[sta_idx][4] <= mode && img_req_data[sta_idx][3] < z_mode)
 			{
-				drawTex3D_old(GameGlobals.GlobalState.game_system.gameLibWork, img_req_data[sta_idx][0], img_req_data[sta_idx][1], img_req_data[sta_idx][2], img_req_data[sta_idx][3], img_req_data[sta_idx][4], img_req_data[sta_idx][5], img_req_data[sta_idx][6], img_req_data[sta_idx][7], efe_pri);
+				drawTex3D_old(Globals.GlobalState.game_system.gameLibWork, img_req_data[sta_idx][0], img_req_data[sta_idx][1], img_req_data[sta_idx][2], img_req_data[sta_idx][3], img_req_data[sta_idx][4], img_req_data[sta_idx][5], img_req_data[sta_idx][6], img_req_data[sta_idx][7], efe_pri);
 				request_img_data_clear(img_req_data, sta_idx, 100, 8);
 				lix1 = 1;
 			}
@@ -316,7 +316,7 @@ private void draw_sikaku_3d(int x, int y, int z, int w, int h, int color, int nf
 		}
 		else
 		{
-			__setColor(GameGlobals.GlobalState.game_system.gameLibWork, color);
+			__setColor(Globals.GlobalState.game_system.gameLibWork, color);
 			if (ang == 0)
 			{
 				// Direct 2D drawing first flushes any pending batched 3D primitives so that draw
@@ -342,7 +342,7 @@ private void draw_sikaku_3d(int x, int y, int z, int w, int h, int color, int nf
 	}
 	else
 	{
-		__setColor(GameGlobals.GlobalState.game_system.gameLibWork, color);
+		__setColor(Globals.GlobalState.game_system.gameLibWork, color);
 		if (ang == 0)
 		{
 			if (draw_3d_flg)
@@ -389,7 +389,7 @@ private void draw_circle_3d(int rx, int ry, int cen_x, int cen_y, int z, int col
 				i3d_flush();
 				draw_3d_flg = false;
 			}
-			__setColor(GameGlobals.GlobalState.game_system.gameLibWork, color);
+			__setColor(Globals.GlobalState.game_system.gameLibWork, color);
 			_fillCircle(cen_x, cen_y, rx, ry);
 		}
 	}
@@ -405,7 +405,7 @@ private void draw_circle_3d(int rx, int ry, int cen_x, int cen_y, int z, int col
 			i3d_flush();
 			draw_3d_flg = false;
 		}
-		__setColor(GameGlobals.GlobalState.game_system.gameLibWork, color);
+		__setColor(Globals.GlobalState.game_system.gameLibWork, color);
 		_drawCircle(cen_x, cen_y, rx, ry);
 	}
 	alpha_mode = 0;
@@ -443,7 +443,7 @@ private void draw_kadomaru_3d(int w, int h, int rw, int rh, int x, int y, int z,
 				i3d_flush();
 				draw_3d_flg = false;
 			}
-			__setColor(GameGlobals.GlobalState.game_system.gameLibWork, color);
+			__setColor(Globals.GlobalState.game_system.gameLibWork, color);
 			fillRoundRect(x, y, w, h, rw, rh);
 		}
 	}
@@ -459,7 +459,7 @@ private void draw_kadomaru_3d(int w, int h, int rw, int rh, int x, int y, int z,
 			i3d_flush();
 			draw_3d_flg = false;
 		}
-		__setColor(GameGlobals.GlobalState.game_system.gameLibWork, color);
+		__setColor(Globals.GlobalState.game_system.gameLibWork, color);
 		drawRoundRect(x, y, w, h, rw, rh);
 	}
 	alpha_mode = 0;
@@ -510,7 +510,7 @@ private void draw_line_3d(int x, int y, int x2, int y2, int z, int color, int al
 			i3d_flush();
 			draw_3d_flg = false;
 		}
-		__setColor(GameGlobals.GlobalState.game_system.gameLibWork, color);
+		__setColor(Globals.GlobalState.game_system.gameLibWork, color);
 		_drawLine(x, y, x2, y2);
 	}
 	alpha_mode = 0;
@@ -589,11 +589,11 @@ private int ani_link_req(int ani_no, int x, int y, int mode, int wait)
 			{
 				if (req_chr[ani_no][0 + i] >= 10)
 				{
-					mode = (btl_narabi_idx_get(GameGlobals.GlobalState.game_system.gameLibWork, req_chr[ani_no][0 + i] - 10) + 1) * -1;
+					mode = (btl_narabi_idx_get(Globals.GlobalState.game_system.gameLibWork, req_chr[ani_no][0 + i] - 10) + 1) * -1;
 				}
 				else
 				{
-					mode = btl_narabi_idx_get(GameGlobals.GlobalState.game_system.gameLibWork, req_chr[ani_no][0 + i]) + 1;
+					mode = btl_narabi_idx_get(Globals.GlobalState.game_system.gameLibWork, req_chr[ani_no][0 + i]) + 1;
 				}
 			}
 			pos[0] = 0;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Globals;
 
-public partial class gameSystem : GameGlobals {
+public partial class gameSystem {
 
 	// --------- start of texture font related -------- 
 	void tex_font_init() {

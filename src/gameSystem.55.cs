@@ -3,13 +3,7 @@ using System.Text;
 using UnityEngine;
 
 
-using kanjiGraph = asobiStage.kanjiGraph;
-using asobiStage;
-using GameUtil;
-using gamePlayer;
-using GameCommon;
 
-using UserColor = asobiStage.obake32_16Slot;
 
 
 public partial class gameSystem  {

@@ -333,11 +333,11 @@ public partial class gameSystem
 	{
 		// The data is read into the shared any_buff. An empty or failed read leaves every earlier
 		// table for this file untouched.
-		int read_size = res_data_read(GameGlobals.GlobalState.game_system.gameLibWork,
-			file_name, GameGlobals.GlobalState.game_system.gameLibWork.any_buff, 0);
+		int read_size = res_data_read(Globals.GlobalState.game_system.gameLibWork,
+			file_name, Globals.GlobalState.game_system.gameLibWork.any_buff, 0);
 		if(read_size > 0)
 		{
-			readb_efe_data(GameGlobals.GlobalState.game_system.gameLibWork.any_buff, 0, efe_file_cnt);
+			readb_efe_data(Globals.GlobalState.game_system.gameLibWork.any_buff, 0, efe_file_cnt);
 		}
 	}
 

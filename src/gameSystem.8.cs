@@ -81,7 +81,7 @@ public partial class gameSystem
                     ang_b = (short)(360 - ang_b);
                     asa = 1;
                 }
-                m_ang = sub_deg_get(GameGlobals.GlobalState.game_system.gameLibWork, efe_mov_ani_Fx, efe_mov_ani_Fy, efe_mov_ani_Ex, efe_mov_ani_Ey);
+                m_ang = sub_deg_get(Globals.GlobalState.game_system.gameLibWork, efe_mov_ani_Fx, efe_mov_ani_Fy, efe_mov_ani_Ex, efe_mov_ani_Ey);
                 // This replays every elapsed frame from the start point on each call, so the
                 // result for a frame does not depend on earlier calls.
                 for (i = 0; i < (efe_ani_cnt[(int)now_buff_no][efe_idx] - efe_mov_ani_UpStart); i++)
@@ -93,7 +93,7 @@ public partial class gameSystem
                     // position, and the extra angle ang1 is narrowed each frame.
                     if (efe_mov_ani_AngStart <= i)
                     {
-                        ang = sub_deg_get(GameGlobals.GlobalState.game_system.gameLibWork, pos[0], pos[1], efe_mov_ani_Ex, efe_mov_ani_Ey);
+                        ang = sub_deg_get(Globals.GlobalState.game_system.gameLibWork, pos[0], pos[1], efe_mov_ani_Ex, efe_mov_ani_Ey);
                         if (fa_flg == 0)
                         {
                             // The divisor is koma - UpStart, so it must not be zero once this
@@ -291,8 +291,8 @@ public partial class gameSystem
         // height is taken off y.
         if (mode == 0)
         {
-            x -= GameGlobals.GlobalState.game_system.gameLibWork.all_ptn[ptn + 2] / 2;
-            y -= GameGlobals.GlobalState.game_system.gameLibWork.all_ptn[ptn + 3] / 2;
+            x -= Globals.GlobalState.game_system.gameLibWork.all_ptn[ptn + 2] / 2;
+            y -= Globals.GlobalState.game_system.gameLibWork.all_ptn[ptn + 3] / 2;
         }
         else
         {
@@ -303,8 +303,8 @@ public partial class gameSystem
             }
             else
             {
-                x -= GameGlobals.GlobalState.game_system.gameLibWork.all_ptn[ptn + 2] / 2;
-                y -= GameGlobals.GlobalState.game_system.gameLibWork.all_ptn[ptn + 3];
+                x -= Globals.GlobalState.game_system.gameLibWork.all_ptn[ptn + 2] / 2;
+                y -= Globals.GlobalState.game_system.gameLibWork.all_ptn[ptn + 3];
             }
         }
         // When the low byte of tenmetu_draw_flg is set, the image is drawn only on even effect
@@ -608,11 +608,11 @@ public partial class gameSystem
                 }
                 else if (flg2 == 0)
                 {
-                    fillRectGraY(GameGlobals.GlobalState.game_system.gameLibWork, wx, wx1, wx + Haba, wx1 + Taka, rgb2, rgb, rgb2, 5);
+                    fillRectGraY(Globals.GlobalState.game_system.gameLibWork, wx, wx1, wx + Haba, wx1 + Taka, rgb2, rgb, rgb2, 5);
                 }
                 else if (flg2 == 1)
                 {
-                    fillRectGraX(GameGlobals.GlobalState.game_system.gameLibWork, wx, wx1, wx + Haba, wx1 + Taka, rgb2, rgb, rgb2, 5);
+                    fillRectGraX(Globals.GlobalState.game_system.gameLibWork, wx, wx1, wx + Haba, wx1 + Taka, rgb2, rgb, rgb2, 5);
                 }
                 else if (flg2 == 2)
                 {
@@ -628,7 +628,7 @@ public partial class gameSystem
                         rgb3 = rgb - rgb2;
                         rgb3 = rgb - rgb3;
                     }
-                    fillRectGraY(GameGlobals.GlobalState.game_system.gameLibWork, wx, wx1, wx + Haba, wx1 + Taka, rgb, rgb3, rgb2, 5);
+                    fillRectGraY(Globals.GlobalState.game_system.gameLibWork, wx, wx1, wx + Haba, wx1 + Taka, rgb, rgb3, rgb2, 5);
                 }
                 else if (flg2 == 3)
                 {
@@ -642,7 +642,7 @@ public partial class gameSystem
                         rgb3 = rgb - rgb2;
                         rgb3 = rgb - rgb3;
                     }
-                    fillRectGraX(GameGlobals.GlobalState.game_system.gameLibWork, wx, wx1, wx + Haba, wx1 + Taka, rgb2, rgb3, rgb, 5);
+                    fillRectGraX(Globals.GlobalState.game_system.gameLibWork, wx, wx1, wx + Haba, wx1 + Taka, rgb2, rgb3, rgb, 5);
                 }
             }
         }
@@ -660,8 +660,8 @@ public partial class gameSystem
         // subtracted.
         if (idx == 99)
         {
-            pos[0] -= (short)GameGlobals.GlobalState.game_system.gameLibWork.scr_x;
-            pos[1] -= (short)GameGlobals.GlobalState.game_system.gameLibWork.scr_y;
+            pos[0] -= (short)Globals.GlobalState.game_system.gameLibWork.scr_x;
+            pos[1] -= (short)Globals.GlobalState.game_system.gameLibWork.scr_y;
             return scale;
         }
 

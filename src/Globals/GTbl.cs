@@ -1,4 +1,4 @@
-using SoundLibrary;
+using Slb;
 
 namespace Globals
 {

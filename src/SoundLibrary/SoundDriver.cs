@@ -2,7 +2,7 @@ using Globals;
 using System;
 using UnityEngine;
 
-namespace SoundLibrary
+namespace Slb
 {
 	/// <summary>
 	/// Static sound state. Channel 0 is looping music on the main camera's AudioSource. Effects
