@@ -1,6 +1,7 @@
 // Stands in for the Unity engine: objects, the scene's game objects, components and transforms.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -20,6 +21,10 @@ namespace UnityEngine
 		public override int GetHashCode() => base.GetHashCode();
 
 		// Destroys at once rather than at the end of the frame.
+		// Every enabled object of type T on the active objects of the scene, in the order they were made.
+		public static T[] FindObjectsOfType<T>() where T : Component =>
+			GameObject.scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
+
 		public static void Destroy(Object obj)
 		{
 			if (Alive(obj))
@@ -52,9 +57,9 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		// Every live GameObject of the scene, in creation order; Find looks here.
-		private static readonly List<GameObject> scene = new List<GameObject>();
+		internal static readonly List<GameObject> scene = new List<GameObject>();
 
-		private readonly List<Component> components = new List<Component>();
+		internal readonly List<Component> components = new List<Component>();
 
 		public int layer { get; set; }
 		public bool activeSelf { get; private set; } = true;
