@@ -945,7 +945,7 @@ public partial class gameSystem
 		// and nothing is loaded.
 		for (i = 47; i < 198; i++)
 		{
-			if (this.TextureTable[i] == null)
+			if (TextureTable[i] == null)
 			{
 				break;
 			}

@@ -349,16 +349,16 @@ public partial class gameSystem
                 // restored after the input is handled.
                 sbyte save_sys_key_req_non_flg = app.sys_key_req_non_flg;
                 app.sys_key_req_non_flg = (sbyte)0;
-                this.sys_2d_ofs_x = 0.0f;
-                this.sys_2d_ofs_y = 0.0f;
+                this.sys_2d_ofs_x = 0;
+                this.sys_2d_ofs_y = 0;
                 this.__setColor(app, 0);
-                this._fillRect(0, 0, this.game_disp_width, this.game_disp_height);
+                this._fillRect(0, 0, game_disp_width, game_disp_height);
                 this.window_draw(app, 150, 90, 500, 300, 128);
                 // The cursor index is refreshed from the key-cursor helper each frame before the
                 // buttons are drawn.
                 app.end_idx = (byte)this.icade_key_csr_get((int)app.end_idx);
                 this.__setColor(app, 16777215);
-                if (this.japan)
+                if (japan)
                     this.drawStringCenter("ゲームを終了しますか?", 400, 150);
                 else
                     this.drawStringCenter("Do you want to exit?", 400, 150);
@@ -380,13 +380,13 @@ public partial class gameSystem
                         this.setHutiColor(app, 16738052);
                         flg |= 4;
                     }
-                    if (this.japan)
+                    if (japan)
                         this.drawString_sub(app, ask_str[index], 400, 240 + index * 72, flg);
                     else
                         this.drawString_sub(app, e_ask_str[index], 400, 240 + index * 72, flg);
                 }
-                this.sys_2d_ofs_x = 0.0f;
-                this.sys_2d_ofs_y = 0.0f;
+                this.sys_2d_ofs_x = 0;
+                this.sys_2d_ofs_y = 0;
                 // A button press on the already-selected entry confirms it; a press on the other
                 // entry only moves the cursor there.
                 if ((app.joyTrg & 25165824L) != 0L)
@@ -422,15 +422,15 @@ public partial class gameSystem
     }
     public void init_start_draw()
     {
-        this.sys_2d_ofs_x = 0.0f;
-        this.sys_2d_ofs_y = 0.0f;
+        this.sys_2d_ofs_x = 0;
+        this.sys_2d_ofs_y = 0;
         this.__setColor(gameLibWork, 0);
-        this._fillRect(0, 0, this.game_disp_width, this.game_disp_height);
+        this._fillRect(0, 0, game_disp_width, game_disp_height);
         int tex = this.sys_tex_font[7];
         int texW = this.tex_getWidth(tex);
         int texH = this.tex_getHeight(tex);
-        int x = (this.game_disp_width - texW) / 2;
-        int y = (this.game_disp_height - texH) / 2;
+        int x = (game_disp_width - texW) / 2;
+        int y = (game_disp_height - texH) / 2;
         this.SprReq(tex, x, y, -1, -1, -1, -1, 0, 0, 100, 100, 0, -1, 0);
     }
     public void init_start_end()
@@ -557,9 +557,9 @@ public partial class gameSystem
                 int renderX = web_view_window_x;
                 int renderY = web_view_window_y;
                 this.__setColor(app, 16777215);
-                this.fillRect((float)renderX, (float)renderY, (float)width, (float)height);
+                this.fillRect(renderX, renderY, width, height);
                 this.__setColor(app, 0);
-                this.drawStringCenter("通信できませんでした。通信状況をご確認ください。", this.game_disp_width / 2, renderY + height / 2 - textOfs);
+                this.drawStringCenter("通信できませんでした。通信状況をご確認ください。", game_disp_width / 2, renderY + height / 2 - textOfs);
                 break;
         }
     }
@@ -665,10 +665,10 @@ public partial class gameSystem
         this.tex_font_init();
         for (int index = 0; index < 10; ++index)
             this.save_clip[index] = new int[4];
-        this.disp_width = (float)w;
-        this.disp_height = (float)h;
+        this.disp_width = w;
+        this.disp_height = h;
         this.save_clip_idx = 0;
-        this.setClip(0, 0, this.game_disp_width, this.game_disp_height);
+        this.setClip(0, 0, game_disp_width, game_disp_height);
     }
     private void g2d_camera_init(float zoom)
     {

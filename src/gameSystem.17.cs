@@ -2993,7 +2993,7 @@ public partial class gameSystem {
     }
 
     private void paint_zukan_list_make(GameLib app) {
-        int[] order = japan ? mon_zukan_narabi_tbl : e_mon_zukan_narabi_tbl;
+        short[] order = japan ? mon_zukan_narabi_tbl : e_mon_zukan_narabi_tbl;
         int count = order.Length - 1;
         for (int i = 0; i < count; i++) {
             // Unseen monsters are stored as -1 so the list keeps its full length. Entries below -1

@@ -33,8 +33,8 @@ public partial class gameSystem
 		{
 			if ((app.key_spr_not_draw == 0) && (app.sys_save[KEY_DIR_15] != 0))
 			{
-				size = ((this.game_disp_width - 120) - 55) + KEY_DIR_SC_UP;
-				cycle = ((this.game_disp_height - 120) - 83) + KEY_DIR_SC_UP;
+				size = ((game_disp_width - 120) - 55) + KEY_DIR_SC_UP;
+				cycle = ((game_disp_height - 120) - 83) + KEY_DIR_SC_UP;
 				if (app.touch_area_wait == 0)
 				{
 					if (app.sys_save[KEY_DIR_15] == 2)
@@ -118,8 +118,8 @@ public partial class gameSystem
 			{
 				if (app.scr_hensu[247] != 3)
 				{
-					size = ((this.game_disp_width - 120) - 55) + KEY_DIR_SC_UP;
-					cycle = ((this.game_disp_height - 120) - 83) + KEY_DIR_SC_UP;
+					size = ((game_disp_width - 120) - 55) + KEY_DIR_SC_UP;
+					cycle = ((game_disp_height - 120) - 83) + KEY_DIR_SC_UP;
 					if ((((app.touch_area_wait == 0) && ((app.mnuFlg & KEY_DIR_19) == 0)) && (((app.gamPha != KEY_DIR_26) && (app.gamPha != KEY_DIR_21)) && ((app.gamPha != KEY_DIR_12) && (app.gamPha != KEY_DIR_12) && (app.gamPha != KEY_DIR_13))) && (app.gamPha != KEY_DIR_14)))
 					{
 						if (app.sys_save[KEY_DIR_15] == 2)
@@ -151,12 +151,12 @@ public partial class gameSystem
 					if ((app.not_flip_cnt == 0) && ((app.joy & _KEY_DIR_31) != 0L))
 					{
 						ptn = 0x588;
-						this.SprReqSub(this.all_img[app.all_idx[0x162]], ((this.game_disp_width - 150) - 0x3b) + j - 10, this.game_disp_height - KEY_DIR_18, app.all_ptn[ptn], app.all_ptn[ptn + 1], app.all_ptn[ptn + 2], app.all_ptn[ptn + 3], 0, 0, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0, -1, 0, app.sys_save[199], 100);
+						this.SprReqSub(this.all_img[app.all_idx[0x162]], ((game_disp_width - 150) - 0x3b) + j - 10, game_disp_height - KEY_DIR_18, app.all_ptn[ptn], app.all_ptn[ptn + 1], app.all_ptn[ptn + 2], app.all_ptn[ptn + 3], 0, 0, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0, -1, 0, app.sys_save[199], 100);
 					}
 					else
 					{
 						ptn = 0x4f0;
-						this.SprReqSub(this.all_img[app.all_idx[0x13c]], ((this.game_disp_width - 150) - 0x3b) + j - 10, this.game_disp_height - KEY_DIR_18, app.all_ptn[ptn], app.all_ptn[ptn + 1], app.all_ptn[ptn + 2], app.all_ptn[ptn + 3], 0, 0, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0, -1, 0, app.sys_save[199], 100);
+						this.SprReqSub(this.all_img[app.all_idx[0x13c]], ((game_disp_width - 150) - 0x3b) + j - 10, game_disp_height - KEY_DIR_18, app.all_ptn[ptn], app.all_ptn[ptn + 1], app.all_ptn[ptn + 2], app.all_ptn[ptn + 3], 0, 0, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0, -1, 0, app.sys_save[199], 100);
 					}
 					l = KEY_DIR_27;
 				}
@@ -181,30 +181,30 @@ public partial class gameSystem
 				this.draw_ptn(app, 0x133, 0, 0 + ckpt_k);
 				this.__setColor(app, 0xffffff);
 				this.setHutiColor(app, 0);
-				if (this.japan)
+				if (japan)
 				{
-					this.drawString_sub(app, this.sftKeyTbl[app.c_menu_return[0]], 60, 11 + ckpt_k, 5);
+					this.drawString_sub(app, sftKeyTbl[app.c_menu_return[0]], 60, 11 + ckpt_k, 5);
 				}
 				else
 				{
-					this.drawString_sub(app, this.e_sftKeyTbl[app.c_menu_return[0]], 60, 11 + ckpt_k, 5);
+					this.drawString_sub(app, e_sftKeyTbl[app.c_menu_return[0]], 60, 11 + ckpt_k, 5);
 				}
 				this.sys_key_req(8, 0, 0 + ckpt_k, KEY_ALL_WORK_IDX, 66, 1, 2);
 			}
 			if (app.c_menu_return[1] != 0)
 			{
-				this.draw_ptn(app, 0x133, this.game_disp_width - KEY_ALL_WORK_IDX, 0 + ckpt_k);
+				this.draw_ptn(app, 0x133, game_disp_width - KEY_ALL_WORK_IDX, 0 + ckpt_k);
 				this.__setColor(app, 0xffffff);
 				this.setHutiColor(app, 0);
-				if (this.japan)
+				if (japan)
 				{
-					this.drawString_sub(app, this.sftKeyTbl[app.c_menu_return[1]], (this.game_disp_width - KEY_ALL_WORK_IDX) + 60, 11 + ckpt_k, 5);
+					this.drawString_sub(app, sftKeyTbl[app.c_menu_return[1]], (game_disp_width - KEY_ALL_WORK_IDX) + 60, 11 + ckpt_k, 5);
 				}
 				else
 				{
-					this.drawString_sub(app, this.e_sftKeyTbl[app.c_menu_return[1]], (this.game_disp_width - KEY_ALL_WORK_IDX) + 60, 11 + ckpt_k, 5);
+					this.drawString_sub(app, e_sftKeyTbl[app.c_menu_return[1]], (game_disp_width - KEY_ALL_WORK_IDX) + 60, 11 + ckpt_k, 5);
 				}
-				this.sys_key_req(9, this.game_disp_width - KEY_ALL_WORK_IDX, 0 + ckpt_k, KEY_ALL_WORK_IDX, 66, 1, 2);
+				this.sys_key_req(9, game_disp_width - KEY_ALL_WORK_IDX, 0 + ckpt_k, KEY_ALL_WORK_IDX, 66, 1, 2);
 			}
 		}
 		if (((app.gamPha != 99) && ((app.mnuFlg & KEY_DIR_ASTER) == 0)) && ((app.title_jump == 0) && !app.battle_flg))
@@ -212,14 +212,14 @@ public partial class gameSystem
 			ckpt_k = 0;
 			if (app.scr_msg_disp_up_flg != 0)
 			{
-				this.sys_key_req(KEY_DIR_26, 0, 0, this.game_disp_width, 108, 1, 2);
+				this.sys_key_req(KEY_DIR_26, 0, 0, game_disp_width, 108, 1, 2);
 				ckpt_k = 110;
 			}
 			// The tap area sits at the bottom of the screen and grows 280 upward. When the message
 			// window is moved up, ckpt_k (110) lowers its top and shrinks its height by the same
 			// amount, so the area does not overlap the strip registered above. l takes back the
 			// pad's height when the pad was drawn this frame.
-			this.sys_key_req(KEY_DIR_27, 0, ((this.game_disp_height - 116) + ckpt_k) - 280, this.game_disp_width, ((116 - ckpt_k) + 280) - l, 1, 2);
+			this.sys_key_req(KEY_DIR_27, 0, ((game_disp_height - 116) + ckpt_k) - 280, game_disp_width, ((116 - ckpt_k) + 280) - l, 1, 2);
 		}
 		// Puts back the sys_key_req_non_flg value read on entry. The flag is cleared above so the
 		// soft-key and screen-area registrations in this method always go through, whatever the
@@ -333,11 +333,11 @@ public partial class gameSystem
 	{
 		int index;
 		int result = -1;
-		for (index = 0; index < this.sc_key_tbl.Length; index++)
+		for (index = 0; index < sc_key_tbl.Length; index++)
 		{
 			// Returns the first table index whose mask shares any bit with key, or -1 when none
 			// does. The table's order decides which index wins when several bits are set.
-			if ((key & this.sc_key_tbl[index]) != 0)
+			if ((key & sc_key_tbl[index]) != 0)
 			{
 				result = index;
 				break;

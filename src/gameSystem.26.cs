@@ -132,7 +132,7 @@ public partial class gameSystem
 			app.scr_hensu[553] = (app.gchr_make_x[0] = makeX);
 			app.scr_hensu[554] = (app.gchr_make_y[0] = makeY);
 			app.scr_hensu[662] = muki;
-			chara_worp(app, (int)app.gchr_object_x[0], (int)app.gchr_object_y[0], (int)app.gchr_muki[0]);
+			chara_worp(app, (short)app.gchr_object_x[0], (short)app.gchr_object_y[0], (sbyte)app.gchr_muki[0]);
 			app.gchr_flg[num] |= 24576;
 			app.gchr_atr_type[num] = 0;
 			app.scr_hensu[92] = app.gchr_muki[0];
@@ -251,14 +251,14 @@ public partial class gameSystem
 			}
 			else if (app.scr_hensu[267] == 0)
 			{
-				app.map_ex_data[x / app.map_cel_size][y / app.map_cel_size] |= 192;
+				app.map_ex_data[x / app.map_cel_size][y / app.map_cel_size] |= -64;
 			}
 			else
 			{
 				int cell = 0;
 				while (cell < 4)
 				{
-					app.map_ex_data[x / app.map_cel_size + cell / 2][y / app.map_cel_size + cell % 2] |= 192;
+					app.map_ex_data[x / app.map_cel_size + cell / 2][y / app.map_cel_size + cell % 2] |= -64;
 					cell++;
 				}
 			}
@@ -319,7 +319,7 @@ public partial class gameSystem
 	/// </summary>
 	private void gchr_Reset(GameLib app, int num)
 	{
-		set_hit_atr(app, (int)app.gchr_object_x[num], (int)app.gchr_object_y[num], (int)app.gchr_atr_size_x[num], (int)app.gchr_atr_size_y[num], false);
+		set_hit_atr(app, (short)app.gchr_object_x[num], (short)app.gchr_object_y[num], (int)app.gchr_atr_size_x[num], (int)app.gchr_atr_size_y[num], false);
 		app.gchr_old_x[num] = (app.gchr_object_x[num] = (app.gchr_x[num] = app.gchr_make_x[num]));
 		app.gchr_old_y[num] = (app.gchr_object_y[num] = (app.gchr_y[num] = app.gchr_make_y[num]));
 		app.gchr_muki[num] = app.gchr_move_muki[num] = app.gchr_make_muki[num];

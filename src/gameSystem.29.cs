@@ -262,19 +262,19 @@ public partial class gameSystem
 			// A small bias added to the scale so that float rounding does not leave the stretched
 			// image a pixel short of wh.
 			zr += 0.00009f;
-			draw_ptn_sub2F(app, 335, (float)x, (float)y, zr, 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+			draw_ptn_sub2F(app, 335, x, y, zr, 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 		}
 		else if ((mode & (1 << 24)) != 0)
 		{
 			zr = ((float)wh / (float)get_ptn_width(app, 336));
 			zr += 0.00009f;
-			draw_ptn_sub2F(app, 336, (float)x, (float)y, zr, 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+			draw_ptn_sub2F(app, 336, x, y, zr, 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 		}
 		else if ((mode & (1 << 25)) != 0)
 		{
 			zr = ((float)wh / (float)get_ptn_width(app, 338));
 			zr += 0.00009f;
-			draw_ptn_sub2F(app, 338, (float)x, (float)y, zr, 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+			draw_ptn_sub2F(app, 338, x, y, zr, 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 		}
 	}
 	void window_draw_sub(GameLib app, int x, int y, int wh, int ht, int mode)

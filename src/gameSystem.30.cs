@@ -233,7 +233,7 @@ public partial class gameSystem
 					}
 				}
 			}
-			else if (draw_type == 11 && (this.get_have_item_num(app, (int)this.kakin_item_para[idx][2], 0) >= (int)this.kakin_item_para[idx][4] || this.sint_get(app, app.kakin_hensu, 0) < (int)this.kakin_item_para[idx][0]))
+			else if (draw_type == 11 && (this.get_have_item_num(app, this.kakin_item_para[idx][2], 0) >= (int)this.kakin_item_para[idx][4] || this.sint_get(app, app.kakin_hensu, 0) < (int)this.kakin_item_para[idx][0]))
 			{
 				strFlg = 0;
 				this.__setColor(app, 11842740);

@@ -22,7 +22,7 @@ public partial class gameSystem {
     }
     // Effects are only resolved when no buff effect is playing, or when the current one maps to
     // -1. Otherwise the call only records Attack_Target and returns 0.
-    if ( app.battle_efe_idx == -1 || this.efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1 ) {
+    if ( app.battle_efe_idx == -1 || efe_buff_data_efe_no[(int)app.battle_efe_idx] == -1 ) {
       // A dead target is resolved as a miss with no delay, unless the primary effect is KEY_DIR_7
       // or 92. Those codes are allowed to act on a target with zero HP.
       if ( app.btl_chr_hp[idx] <= 0 && this.skill_data_tbl[app.skillIdxSta][8] != KEY_DIR_7 && this.skill_data_tbl[app.skillIdxSta][8] != 92 ) {

@@ -385,7 +385,7 @@ public partial class gameSystem {
 	  // 持っている個数の取得
 	  int get_have_item_num(
 	      		GameLib app,
-		      	short item_no,	// アイテムNo
+		      	int item_no,	// アイテムNo
 		      	int flg	// 0:装備中も含む 1：含めない
 		      ) {
 		    int kazu = 0;

@@ -72,7 +72,7 @@ public partial class gameSystem
 						// slot at once.
 						if (app.req_dam_tbl[i][2] == 9)
 						{
-							app.other_flg = (app.other_flg | 512);
+							app.other_flg = (short)(app.other_flg | 512);
 							app.req_dam_tbl[i][0] = -1;
 							app.req_dam_tbl_num[i] = 0;
 							app.req_dam_tbl[i][2] = 0;
@@ -270,7 +270,7 @@ public partial class gameSystem
 								// has flag2 bit 524288, and only on the first frame.
 								if ((app.btl_chr_flg2[(int)app.req_dam_tbl[i][1]] & 524288) != 0 && app.req_dam_tbl[i][7] == 0)
 								{
-									app.other_flg = (app.other_flg | 512);
+									app.other_flg = (short)(app.other_flg | 512);
 								}
 							}
 							else if (app.req_dam_tbl[i][2] == 11)

@@ -286,7 +286,7 @@ public partial class gameSystem {
             app.stan_chk_dam_idx = -1;
             app.btl_auto_flg_chg_chk_flg = app.subsuteyu_flg = false;
         } else {
-           app.btlaniTime = app.moji_time = 5;
+           app.btlaniTime = (sbyte)(app.moji_time = 5);
         }
         app.btl_damage_point = 0;
         app.battle_efe_idx = -1;
@@ -297,7 +297,7 @@ public partial class gameSystem {
         app.ran_move_mode = 0;
         app.btl_move_wait = app.reflect_cnt = app.reflect_cnt_keep = 0;
         app.double_atk_death_time = -1;
-        app.mov_chk_cnt = app.efe_chk_cnt = 0;
+        app.mov_chk_cnt = (sbyte)(app.efe_chk_cnt = 0);
         app.btlaniTime2 = -1;
         for (i = 0; i < 6; i++) { app.steal_item_no[i] = -1; app.steal_msg[i] = string.Empty; }
         app.sys_win_tim = app.rand_inori_no = 0;

@@ -301,7 +301,7 @@ public partial class gameSystem
 	/// </summary>
 	private void char_make_ctrl(gameSystem.GameLib app)
 	{
-		app.eveChrCnt = (int)app.makFlgCnt;
+		app.eveChrCnt = (short)app.makFlgCnt;
 		for (int i = 0; i < app.eveChrCnt; i++)
 		{
 			int num = (int)app.makFlgIdx[i];
@@ -313,7 +313,7 @@ public partial class gameSystem
 					app.gchr_flg[(int)chrIdx] = 0;
 					// The hit attributes come off the old position, where they were last set,
 					// before the slot is freed.
-					this.set_hit_atr(app, (int)app.gchr_old_x[(int)chrIdx], (int)app.gchr_old_y[(int)chrIdx], (int)app.gchr_atr_size_x[(int)chrIdx], (int)app.gchr_atr_size_y[(int)chrIdx], false);
+					this.set_hit_atr(app, (short)app.gchr_old_x[(int)chrIdx], (short)app.gchr_old_y[(int)chrIdx], (int)app.gchr_atr_size_x[(int)chrIdx], (int)app.gchr_atr_size_y[(int)chrIdx], false);
 					app.map_rewrite_flg = 1;
 					if (app.gchr_char_type[(int)chrIdx] == 12)
 					{

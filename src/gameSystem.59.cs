@@ -199,7 +199,7 @@ public partial class gameSystem
                             if (app.mnuMax < 6) {
                                 app.menu_idx_start=0;
                             } else if (app.menu_idx_start + 6 >= app.mnuMax) {
-                                sbyte val = app.menu_csr;
+                                sbyte val = (sbyte)app.menu_csr;
                                 val-=(sbyte)(app.menu_idx_start + 6 - app.mnuMax);
                                 app.menu_csr=val;
                                 app.menu_idx_start=(sbyte)(app.mnuMax - 6);
@@ -207,14 +207,14 @@ public partial class gameSystem
                             // The cursor is clamped to the last remaining row. If the list is
                             // empty, the cursor is left unchanged.
                             while (app.mnuMax > 0 && app.menu_csr >= app.mnuMax) {
-                                sbyte val = app.menu_csr;
+                                sbyte val = (sbyte)app.menu_csr;
                                 val--;
                                 app.menu_csr=val;
                             }
                             app.shop_sel_flg=11;
                             // The drag buttons are rebuilt for the new row count, then synced to
                             // the current scroll position.
-                            this.drag_button_init(0, (int)1, (int)269, (int)73, (int)app.mnuMax, (int)3, (int)2, (GameObject)null);
+                            this.drag_button_init(0, (int)1, (int)269, (int)73, (int)app.mnuMax, (int)3, (int)2, null);
                             this.drag_button_idx_chk(0, (int)app.menu_idx_start);
                         } else if (app.shop_mode == 2) {
                             app.shop_sel_flg=12;
@@ -243,18 +243,18 @@ public partial class gameSystem
                             if (app.mnuMax < 6) {
                                 app.menu_idx_start=0;
                             } else if (app.menu_idx_start + 6 >= app.mnuMax) {
-                                sbyte val = app.menu_csr;
+                                sbyte val = (sbyte)app.menu_csr;
                                 val-=(sbyte)(app.menu_idx_start + 6 - app.mnuMax);
                                 app.menu_csr=val;
                                 app.menu_idx_start=(sbyte)(app.mnuMax - 6);
                             }
                             while (app.mnuMax > 0 && app.menu_csr >= app.mnuMax) {
-                                sbyte val = app.menu_csr;
+                                sbyte val = (sbyte)app.menu_csr;
                                 val--;
                                 app.menu_csr=val;
                             }
                             app.shop_sel_flg=13;
-                            this.drag_button_init(0, (int)1, (int)269, (int)73, (int)app.mnuMax, (int)3, (int)2, (GameObject)null);
+                            this.drag_button_init(0, (int)1, (int)269, (int)73, (int)app.mnuMax, (int)3, (int)2, null);
                             this.drag_button_idx_chk(0, (int)app.menu_idx_start);
                         } else if (app.shop_mode == 4) {
                             app.shop_sel_flg=14;
@@ -282,18 +282,18 @@ public partial class gameSystem
                             if (app.mnuMax < 6) {
                                 app.menu_idx_start=0;
                             } else if (app.menu_idx_start + 6 >= app.mnuMax) {
-                                sbyte val = app.menu_csr;
+                                sbyte val = (sbyte)app.menu_csr;
                                 val-=(sbyte)(app.menu_idx_start + 6 - app.mnuMax);
                                 app.menu_csr=val;
                                 app.menu_idx_start=(sbyte)(app.mnuMax - 6);
                             }
                             while (app.mnuMax > 0 && app.menu_csr >= app.mnuMax) {
-                                sbyte val = app.menu_csr;
+                                sbyte val = (sbyte)app.menu_csr;
                                 val--;
                                 app.menu_csr=val;
                             }
                             app.shop_sel_flg=15;
-                            this.drag_button_init(0, (int)1, (int)269, (int)73, (int)app.mnuMax, (int)3, (int)2, (GameObject)null);
+                            this.drag_button_init(0, (int)1, (int)269, (int)73, (int)app.mnuMax, (int)3, (int)2, null);
                             this.drag_button_idx_chk(0, (int)app.menu_idx_start);
                         }
                     }
@@ -476,7 +476,7 @@ public partial class gameSystem
             // Bit 1 moves one column left, stopping at column 0.
             if ((app.joyTrg & 1) != 0L) {
                 if (app.selGrp > 0) {
-                    sbyte val = app.selGrp;
+                    sbyte val = (sbyte)app.selGrp;
                     val--;
                     app.selGrp=val;
                     this.snd_req_sub(app, 16, 1);
@@ -485,7 +485,7 @@ public partial class gameSystem
                 // Moving right always reaches column 1. Column 2, the skill preview, is offered
                 // only when item_dat_tbl[item][0] is 1.
                 if ((this.item_dat_tbl[(int)app.shop_item_list[(int)app.menu_csr]][(int)0] == 1 && app.selGrp < 2) || app.selGrp == 0) {
-                    sbyte val = app.selGrp;
+                    sbyte val = (sbyte)app.selGrp;
                     val++;
                     app.selGrp=val;
                     this.snd_req_sub(app, 16, 1);
@@ -529,7 +529,7 @@ public partial class gameSystem
                     app.selJyu=0;
                     app.shop_jump_flg=1;
                     // The drag buttons are sized to have_item_list_max for the preview screen.
-                    this.drag_button_init(0, (int)1, (int)272, (int)79, (int)app.have_item_list_max, (int)4, (int)2, (GameObject)null);
+                    this.drag_button_init(0, (int)1, (int)272, (int)79, (int)app.have_item_list_max, (int)4, (int)2, null);
                 }
             }
         }
