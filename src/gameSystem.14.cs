@@ -928,7 +928,7 @@ public partial class gameSystem
         // Until then the whole rest of the frame, including painting, is skipped.
         if (kakin_req_flg == 8)
         {
-                if (Binding.priritec_point_dialog() != -1)
+                if (Binding.priritec_point_dialog() == -1)
                 {
                     return;
                 }

@@ -63,8 +63,8 @@ public partial class gameSystem
 		app.gamPhaMem = 0;
 		app.map_op_del_flg = false;
 		this.btl_atr_wait = 0;
-		this.shop_jump_flg = 0;
-		this.jidou_on_off_tim = 0;
+		app.shop_jump_flg = 0;
+		app.jidou_on_off_tim = 0;
 		this.yuka_dam_wait = false;
 		for (int i = 0; i < gameSystem.SYS_KEY_BUTTON_ON; i++)
 		{

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 public partial class gameSystem{
     public const int KEY_DIR_MOVE = 12;
@@ -30,8 +31,10 @@ public partial class gameSystem{
     private long game_q_save_wait;
     public bool yuka_dam_wait;
     public sbyte btl_atr_wait;
-    private short[][] map_hit_tbl;
-    private sbyte[][] map_png_tbl;
+    // No line fills these: the map image set of each field and place (31 fields x 4 places, set 0
+    // everywhere), and the first tile number of each of the 9 sets that blocks the way (none does).
+    private short[][] map_hit_tbl = Enumerable.Range(0, 9).Select(i => new short[] { 256, 256, 256, 256 }).ToArray();
+    private sbyte[][] map_png_tbl = Enumerable.Range(0, 31).Select(i => new sbyte[4]).ToArray();
     private static string[] ply_name_tbl;
     private static string[] item_nam_tbl;
     private static string[] e_ply_name_tbl;

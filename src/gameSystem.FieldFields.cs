@@ -27,7 +27,6 @@ public partial class gameSystem
     public int map_write_texture = 39;
     public bool code_escape_on;
     public bool code_menu_on;
-    public int shop_jump_flg;
     public long game_q_save_data;
     // The fixed-point pi of _atan2.
     public const int search_fixpi = 12867;

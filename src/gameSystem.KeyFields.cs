@@ -138,7 +138,6 @@ public partial class gameSystem
     public int last_mv_x;
     public int last_mv_y;
     public int last_mv_timer;
-    public short jidou_on_off_tim;
     // Touch slots 0..2.
     public int[] old_mv_x = new int[3];
     public int[] old_mv_y = new int[3];

@@ -47,11 +47,7 @@ public static class Player
 					Console.Error.WriteLine("unknown key: " + name);
 				}
 			}
-			Time.NextFrame();
-			Input.SetHeldKeys(keys);
-			StartNew(prefab, started);
-			Send(Behaviours(prefab), "Update");
-			Send(Behaviours(prefab).Where(b => b.GetComponent<Camera>() != null), "OnPreRender");
+			Frame(prefab, started, keys);
 			if (Application.quitRequested)
 			{
 				break;
@@ -60,9 +56,19 @@ public static class Player
 		return 0;
 	}
 
+	// One frame: new behaviours start, then every behaviour updates and the camera renders.
+	public static void Frame(GameObject prefab, HashSet<MonoBehaviour> started, IEnumerable<KeyCode> keys)
+	{
+		Time.NextFrame();
+		Input.SetHeldKeys(keys);
+		StartNew(prefab, started);
+		Send(Behaviours(prefab), "Update");
+		Send(Behaviours(prefab).Where(b => b.GetComponent<Camera>() != null), "OnPreRender");
+	}
+
 	// MainCamera (Camera, AudioSource, GSYS) with its child SEObject (AudioSource), and Particle,
 	// whose ParticleScript copies a particle prefab that is kept out of the frame loop.
-	private static GameObject BuildScene()
+	public static GameObject BuildScene()
 	{
 		GameObject main = new GameObject("MainCamera");
 		main.AddComponent<Camera>();
@@ -79,7 +85,7 @@ public static class Player
 		return prefab;
 	}
 
-	private static void StartNew(GameObject prefab, HashSet<MonoBehaviour> started)
+	public static void StartNew(GameObject prefab, HashSet<MonoBehaviour> started)
 	{
 		foreach (MonoBehaviour b in Behaviours(prefab).Where(b => started.Add(b)).ToArray())
 		{
