@@ -1276,6 +1276,7 @@ public partial class gameSystem
     //------ ゲーム起動時にシステム初期化
     public void game_sys_init()
     {
+        screen_size_set();
         backKeyTrg = backKeyChk = 0;
         touch_time = 0;
         menuKeyTrg = 0;

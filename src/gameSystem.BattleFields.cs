@@ -119,10 +119,10 @@ public partial class gameSystem
     public short[][] gousei_orb_tblB = Enumerable.Range(0, 4).Select(i => new short[4]).ToArray();
     public short[][] gousei_orb_tblA = Enumerable.Range(0, 10).Select(i => new short[10]).ToArray();
 
-    // Equipment slots by mode: 0 weapon (330), 1 second weapon (533), 2 armour (334), 3 (338),
-    // as the equipment screen pairs them and item_soubi cascades them (1 follows 0, 3 follows 2);
-    // mode n takes kind bit 1 << n.
-    public short[] soubi_idx_tbl = new short[] { 330, 533, 334, 338 };
+    // Equipment slots by mode: 0 weapon (330), 1 accessory 1 (338), 2 armour (334), 3 accessory
+    // 2 (533), the order of con's table; item_soubi cascades 1 after 0 and 3 after 2, and checks
+    // 338 against 533 for an accessory that takes both. Mode n takes kind bit 1 << n.
+    public short[] soubi_idx_tbl = new short[] { 330, 338, 334, 533 };
     public sbyte[] soubi_type_tbl = new sbyte[] { 0, 1, 2, 3 };
     public short[] wep_str_tbl = new short[92];
     public short[] amr_def_tbl = new short[52];

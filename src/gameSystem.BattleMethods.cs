@@ -132,11 +132,12 @@ public partial class gameSystem
 
     /// <summary>
     /// Returns 1 when idx is taken by a hit-all action: present and alive, or dead when the action
-    /// revives (skill effect KEY_DIR_7, or a revival item).
+    /// revives (skill effect KEY_DIR_7, or a revival item). 524288 (out of the battle) and 0x20000
+    /// are never taken, as at the target cursor and in living_chr_get.
     /// </summary>
     private int zen_tag_chk(GameLib app, int idx)
     {
-        if ((app.btl_chr_flg[idx] & 0x20000) != 0)
+        if ((app.btl_chr_flg[idx] & (0x20000 | 524288)) != 0)
         {
             return 0;
         }
@@ -518,30 +519,15 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// Runs after each script command: an equipment slot left holding a number outside its item
-    /// range (weapon, armour, accessory) is emptied and that character's stats are recomputed.
+    /// Runs after each script command. Its only hint is its name; the frame's own check,
+    /// ijyou_soubi_chk, puts a slot a command left out of its item range back to the value kept
+    /// at the frame start, so that check is run here while those values are kept.
     /// </summary>
     private void dortevia_soubi_chk(GameLib app)
     {
-        int[] slot = { 330, 334, 338, 533 };
-        int[] low = { KEY_DIR_ANA_ALL3, 144, 196, 196 };
-        int[] high = { 144, 196, 265, 265 };
-        for (int chr = 0; chr < 4; chr++)
+        if (app.keep_data_chk_start != 0)
         {
-            bool changed = false;
-            for (int s = 0; s < 4; s++)
-            {
-                int item = app.scr_hensu[slot[s] + chr];
-                if (item >= 0 && (item < low[s] || item >= high[s]))
-                {
-                    app.scr_hensu[slot[s] + chr] = -1;
-                    changed = true;
-                }
-            }
-            if (changed)
-            {
-                all_stat_add(app, chr);
-            }
+            ijyou_soubi_chk(app);
         }
     }
 }

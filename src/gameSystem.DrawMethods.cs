@@ -200,8 +200,9 @@ public partial class gameSystem
 						png[i + c] = (byte)Math.Min(255, gray * tint[c] / 128);
 					}
 				}
-				if (app.crc_table[1] == 0)
+				if (app.crc_table_computed == 0)
 				{
+					app.crc_table_computed = 1;
 					for (int n = 0; n < 256; n++)
 					{
 						long v = n;

@@ -1,6 +1,7 @@
 // Stands in for the Unity player: builds the scene the scripts look up, calls Start once, then
 // Update and OnPreRender each frame. Each line of standard input is one frame and names the keys
-// held in it by their KeyCode names; "pause" and "resume" call OnApplicationPause.
+// held in it by their KeyCode names, and "touch:X,Y" holds a finger at that screen pixel (origin at
+// the bottom left, as Unity gives it); "pause" and "resume" call OnApplicationPause.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +10,9 @@ using UnityEngine;
 
 public static class Player
 {
+	// Where the finger was in the last frame, if it was down.
+	private static Vector2? lastTouch;
+
 	public static int Main(string[] args)
 	{
 		int frames = int.MaxValue;
@@ -36,9 +40,15 @@ public static class Player
 				continue;
 			}
 			List<KeyCode> keys = new List<KeyCode>();
+			Vector2? touch = null;
 			foreach (string name in line.Split(' ', StringSplitOptions.RemoveEmptyEntries))
 			{
-				if (Enum.TryParse(name, out KeyCode key))
+				string[] xy = name.StartsWith("touch:") ? name.Substring(6).Split(',') : null;
+				if (xy != null && xy.Length == 2 && float.TryParse(xy[0], out float x) && float.TryParse(xy[1], out float y))
+				{
+					touch = new Vector2(x, y);
+				}
+				else if (Enum.TryParse(name, out KeyCode key))
 				{
 					keys.Add(key);
 				}
@@ -47,7 +57,7 @@ public static class Player
 					Console.Error.WriteLine("unknown key: " + name);
 				}
 			}
-			Frame(prefab, started, keys);
+			Frame(prefab, started, keys, touch);
 			if (Application.quitRequested)
 			{
 				break;
@@ -57,10 +67,21 @@ public static class Player
 	}
 
 	// One frame: new behaviours start, then every behaviour updates and the camera renders.
-	public static void Frame(GameObject prefab, HashSet<MonoBehaviour> started, IEnumerable<KeyCode> keys)
+	public static void Frame(GameObject prefab, HashSet<MonoBehaviour> started, IEnumerable<KeyCode> keys, Vector2? touch = null)
 	{
 		Time.NextFrame();
-		Input.SetHeldKeys(keys);
+		Touch[] touches = new Touch[0];
+		if (touch != null)
+		{
+			TouchPhase phase = lastTouch == null ? TouchPhase.Began : lastTouch.Equals(touch) ? TouchPhase.Stationary : TouchPhase.Moved;
+			touches = new[] { new Touch { position = touch.Value, phase = phase } };
+		}
+		else if (lastTouch != null)
+		{
+			touches = new[] { new Touch { position = lastTouch.Value, phase = TouchPhase.Ended } };
+		}
+		lastTouch = touch;
+		Input.SetHeldKeys(keys, touches);
 		StartNew(prefab, started);
 		Send(Behaviours(prefab), "Update");
 		Send(Behaviours(prefab).Where(b => b.GetComponent<Camera>() != null), "OnPreRender");
