@@ -21,33 +21,13 @@ public partial class gameSystem
 		draw_ptn(app, ptn, x, y);
 	}
 
-	/// <summary>
-	/// alpha_flg 1 draws at KEY_DIR_ANA_ALL percent alpha and 2 additively, as drawTex3D_old maps
-	/// them. trans_mode bit 4 mirrors the sprite and its low two bits turn it by 90 degrees.
-	/// </summary>
 	private void draw_ptn_sub(GameLib app, int ptn, int x, int y, int zoomx, int zoomy, int alpha_flg)
 	{
-		int alpha = 100;
-		int flg = 0;
-		if (alpha_flg == 1)
-		{
-			alpha = KEY_DIR_ANA_ALL;
-		}
-		else if (alpha_flg == 2)
-		{
-			flg = 4096;
-		}
-		if ((app.trans_mode & 4) != 0)
-		{
-			sprite_hanten_flg = 1;
-		}
-		draw_ptn_sub2(app, ptn, x, y, zoomx, zoomy, flg, alpha, 100, 0, 0, 0, 0, (app.trans_mode & 3) * 90, -1);
-		sprite_hanten_flg = 0;
+		// Callers give one zoom for both axes. trans_mode bit 4 mirrors, its low bits turn by 90.
+		drawTex3D_old(app, ptn, x, y, 0, alpha_flg, zoomx, (app.trans_mode & 3) * 90, app.trans_mode & 4, -1);
 	}
 
-	/// <summary>
-	/// Same as draw_ptn_sub with one zoom, but the cut of pattern ptn is taken from image slot img.
-	/// </summary>
+	// As drawTex3D_old, but the cut of pattern ptn is taken from image slot img.
 	private void draw_ptn_img_scale(GameLib app, int ptn, int x, int y, int img, int scale, int alpha_flg)
 	{
 		int alpha = 100;
@@ -89,11 +69,8 @@ public partial class gameSystem
 		clip_enable_flg = keepFlg;
 	}
 
-	/// <summary>
-	/// A dying sprite sinks away from the bottom: as for the shadow in draw_kage_delete, its lowest
-	/// line rises a fifth of the height (top_y to top_y + height) for each step btldeathTime has
-	/// run down from 5, and nothing is left once it reaches 0. rate is the zoom in percent.
-	/// </summary>
+	// A dying sprite is cut from below as draw_kage_delete cuts its shadow: the bottom line rises a
+	// fifth of height (from top_y) per step btldeathTime has run down from 5. rate is the zoom.
 	private void draw_chr_delete(GameLib app, int ptn, int x, int y, int img, int rate, int top_y, int height)
 	{
 		if (app.btldeathTime <= 0 || rate <= 0)
@@ -129,10 +106,7 @@ public partial class gameSystem
 	private void image_delete(GameLib app, int idx)
 	{
 		Iimage_free(idx);
-		if (idx < app.img_type_tbl.Length)
-		{
-			app.img_type_tbl[idx] = 0;
-		}
+		app.img_type_tbl[idx] = 0;
 	}
 
 	/// <summary>
@@ -142,19 +116,13 @@ public partial class gameSystem
 	private void image_ptn_set_name(GameLib app, string name, int imgIdx, short[] ptnTbl, int ptnIdx, int num, int pal)
 	{
 		java_image_ptn_set_file(app, string.Format("{0}_{1:D3}", name, num), imgIdx, ptnTbl, ptnIdx, pal, app.cut_cen_data_flg ? 1 : 0);
-		if (all_img[imgIdx] != -1 && imgIdx < app.img_type_tbl.Length)
-		{
-			app.img_type_tbl[imgIdx] = 1;
-		}
+		app.img_type_tbl[imgIdx] = 1;
 	}
 
 	private void image_ptn_set_name_png(GameLib app, string name, int imgIdx, short[] ptnTbl, int ptnIdx, int num, int pal)
 	{
 		java_image_ptn_set_file_png(app, string.Format("{0}_{1:D3}", name, num), imgIdx, ptnTbl, ptnIdx, pal, app.cut_cen_data_flg ? 1 : 0);
-		if (all_img[imgIdx] != -1 && imgIdx < app.img_type_tbl.Length)
-		{
-			app.img_type_tbl[imgIdx] = 1;
-		}
+		app.img_type_tbl[imgIdx] = 1;
 	}
 
 	private void image_ptn_setE(GameLib app, string name, int imgIdx, short[] ptnTbl, int ptnIdx, int num, int pal)
@@ -168,68 +136,47 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Loads like image_ptn_set_name, then makes the texture again from the file with every PNG
-	/// palette entry tinted: its brightness times (r, g, b) / 128, so mid grey takes the tint
-	/// itself. The palette chunk's CRC is rewritten with crc_table. A negative pal keeps the palette.
+	/// Loads like image_ptn_set_name (callers give pal -1: the file's own palette), then makes the
+	/// texture again with each palette entry's brightness times (r, g, b) / 128. The palette
+	/// follows the header, at KEY_DIR_28 where java_image_ptn_set_file puts its palettes.
 	/// </summary>
 	private void image_ptn_setRGB(GameLib app, string name, int num, int imgIdx, short[] ptnTbl, int ptnIdx, int pal, int r, int g, int b)
 	{
-		image_ptn_set_name(app, name, imgIdx, ptnTbl, ptnIdx, num, pal < 0 ? 128 : pal);
-		if (all_img[imgIdx] == -1)
+		image_ptn_set_name(app, name, imgIdx, ptnTbl, ptnIdx, num, 128);
+		int len;
+		byte[] png = sysFile.fread_buff(string.Format("{0}_{1:D3}", name, num), out len);
+		if (all_img[imgIdx] == -1 || len <= KEY_DIR_28 || png[KEY_DIR_28 - 4] != 'P')
 		{
 			return;
 		}
-		int len;
-		byte[] png = sysFile.fread_buff(string.Format("{0}_{1:D3}", name, num), out len);
-		int pos = 8;
-		while (pos + 12 <= len)
+		int end = KEY_DIR_28 + (png[KEY_DIR_28 - 8] << 24 | png[KEY_DIR_28 - 7] << 16 | png[KEY_DIR_28 - 6] << 8 | png[KEY_DIR_28 - 5]);
+		int[] tint = { r, g, b };
+		for (int i = KEY_DIR_28; i + 2 < end; i += 3)
 		{
-			int clen = png[pos] << 24 | png[pos + 1] << 16 | png[pos + 2] << 8 | png[pos + 3];
-			if (clen < 0 || pos + 12 + clen > len)
+			int gray = (png[i] * 30 + png[i + 1] * 59 + png[i + 2] * 11) / 100;
+			for (int c = 0; c < 3; c++)
 			{
-				break;
+				png[i + c] = (byte)Math.Min(255, gray * tint[c] / 128);
 			}
-			if (png[pos + 4] == 'P' && png[pos + 5] == 'L' && png[pos + 6] == 'T' && png[pos + 7] == 'E')
-			{
-				int[] tint = new int[] { r, g, b };
-				for (int i = pos + 8; i + 2 < pos + 8 + clen; i += 3)
-				{
-					int gray = (png[i] * 30 + png[i + 1] * 59 + png[i + 2] * 11) / 100;
-					for (int c = 0; c < 3; c++)
-					{
-						png[i + c] = (byte)Math.Min(255, gray * tint[c] / 128);
-					}
-				}
-				if (app.crc_table_computed == 0)
-				{
-					app.crc_table_computed = 1;
-					for (int n = 0; n < 256; n++)
-					{
-						long v = n;
-						for (int k = 0; k < 8; k++)
-						{
-							v = (v & 1) != 0 ? 0xEDB88320L ^ (v >> 1) : v >> 1;
-						}
-						app.crc_table[n] = v;
-					}
-				}
-				long crc = 0xFFFFFFFFL;
-				for (int i = pos + 4; i < pos + 8 + clen; i++)
-				{
-					crc = app.crc_table[(crc ^ png[i]) & 255] ^ (crc >> 8);
-				}
-				crc ^= 0xFFFFFFFFL;
-				for (int i = 0; i < 4; i++)
-				{
-					png[pos + 8 + clen + i] = (byte)(crc >> (24 - i * 8));
-				}
-				sbyte[] buf = new sbyte[len];
-				Buffer.BlockCopy(png, 0, buf, 0, len);
-				java_image_set(buf, imgIdx, len);
-				break;
-			}
-			pos += clen + 12;
 		}
+		// The chunk's CRC (type and data) is written anew, or the PNG would not load.
+		uint crc = 0xFFFFFFFF;
+		for (int i = KEY_DIR_28 - 4; i < end; i++)
+		{
+			crc ^= png[i];
+			for (int k = 0; k < 8; k++)
+			{
+				crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+		}
+		crc = ~crc;
+		for (int i = 0; i < 4; i++)
+		{
+			png[end + i] = (byte)(crc >> (24 - i * 8));
+		}
+		sbyte[] buf = new sbyte[len];
+		Buffer.BlockCopy(png, 0, buf, 0, len);
+		java_image_set(buf, imgIdx, len);
 	}
 
 	private int get_image_size(GameLib app, int idx, int size_flg)
@@ -366,7 +313,7 @@ public partial class gameSystem
 	private void tag_sel_draw(GameLib app)
 	{
 		// While a target is chosen (phases 6 and 7) a bobbing down arrow marks each one in
-		// btl_tag_set_tbl, centred over the top of the character.
+		// btl_tag_set_tbl, centred over the top of the character, scrolled as the sprites are.
 		if (app.btl_pha != 6 && app.btl_pha != 7)
 		{
 			return;
@@ -381,7 +328,7 @@ public partial class gameSystem
 				continue;
 			}
 			int top = t < btl_ply_max ? ChrCenterY[t] - (app.btl_chr_height[t] >> 1) : btl_chr_top_y[t];
-			draw_ptn(app, 253, pos_x_get(app, t, ChrCenterX[t]) - w / 2, top - h + app.curTim);
+			draw_ptn(app, 253, pos_x_get(app, t, ChrCenterX[t]) + app.btl_scr_ofs_x + app.btl_scr_ofs_x2 - w / 2, top - h + app.curTim);
 		}
 	}
 
@@ -450,10 +397,9 @@ public partial class gameSystem
 	// ---- Dialog buttons.
 
 	/// <summary>
-	/// Two buttons side by side, 254 apart (the shop's labels sit at x+102+i*254), the cursor on sel.
-	/// Button i registers key KEY_DIR_10+i, whose flag is entry i of sc_key_tbl, so callers read a
-	/// touch back with get_sc_key_idx. Mode 0 is yes/no, 1 the shown member or all, 3 carry over or
-	/// start anew; mode 2 leaves the labels to the shop.
+	/// Two 204 x 52 buttons 254 apart, the cursor on sel; button i registers key KEY_DIR_10 + i
+	/// (entry i of sc_key_tbl). Labels: mode 0 yes/no, 1 the shown member or all, 3 carry over or
+	/// start anew; the shop (mode 2) puts its own where these go, at x + 102 + i * 254, y + 10.
 	/// </summary>
 	private void yes_no_window(GameLib app, int x, int y, int sel, int mode)
 	{
@@ -464,7 +410,7 @@ public partial class gameSystem
 		}
 		else if (mode == 1)
 		{
-			label = new string[] { app.ply_name_tbl[app.scr_hensu[269 + app.show_chr]], japan ? sftKeyTbl[39] : e_sftKeyTbl[39] };
+			label = new string[] { get_chr_name(app, app.scr_hensu[269 + app.show_chr]), japan ? sftKeyTbl[39] : e_sftKeyTbl[39] };
 		}
 		else if (mode == 3)
 		{
@@ -486,7 +432,7 @@ public partial class gameSystem
 			}
 			if (label != null)
 			{
-				drawString_sub(app, label[i], bx + 102, y + 4, type);
+				drawString_sub(app, label[i], bx + 102, y + 10, type);
 			}
 		}
 	}
@@ -589,40 +535,25 @@ public partial class gameSystem
 			app.v2_mini_scr_y[view] = app.mini_scr_y;
 			return;
 		}
-		app.v2_scr_x[view] = Math.Max(app.v2_scr_min_x[view], Math.Min(app.gchr_x[num] + KEY_DIR_27 / 2 - app.v2_scr_put_dot_size_x[view] / 2, app.v2_scr_max_x[view] - app.v2_scr_put_dot_size_x[view]));
-		app.v2_scr_y[view] = Math.Max(app.v2_scr_min_y[view], Math.Min(app.gchr_y[num] + KEY_DIR_27 / 2 - app.v2_scr_put_dot_size_y[view] / 2, app.v2_scr_max_y[view] - app.v2_scr_put_dot_size_y[view]));
+		app.v2_scr_x[view] = scroll_center_get(app.gchr_x[num], KEY_DIR_27, app.v2_scr_put_dot_size_x[view], app.v2_scr_min_x[view], app.v2_scr_max_x[view]);
+		app.v2_scr_y[view] = scroll_center_get(app.gchr_y[num], KEY_DIR_27, app.v2_scr_put_dot_size_y[view], app.v2_scr_min_y[view], app.v2_scr_max_y[view]);
 	}
 
-	/// <summary>
-	/// Scroll origin that centres an object of the given size at x, kept inside scr_min..scr_max
-	/// (scr_min wins when the map is narrower than the screen).
-	/// </summary>
+	// Origin of a view dot pixels wide that centres an object of the given size at pos, kept
+	// inside min..max (min wins when the area is narrower than the view).
+	private int scroll_center_get(int pos, int size, int dot, int min, int max)
+	{
+		return Math.Max(min, Math.Min(pos + size / 2 - dot / 2, max - dot));
+	}
+
 	private int scroll_base_x_get(GameLib app, int x, int size)
 	{
-		int sx = x + size / 2 - app.scr_put_dot_size_x / 2;
-		if (sx > app.scr_max_x - app.scr_put_dot_size_x)
-		{
-			sx = app.scr_max_x - app.scr_put_dot_size_x;
-		}
-		if (sx < app.scr_min_x)
-		{
-			sx = app.scr_min_x;
-		}
-		return sx;
+		return scroll_center_get(x, size, app.scr_put_dot_size_x, app.scr_min_x, app.scr_max_x);
 	}
 
 	private int scroll_base_y_get(GameLib app, int y, int size)
 	{
-		int sy = y + size / 2 - app.scr_put_dot_size_y / 2;
-		if (sy > app.scr_max_y - app.scr_put_dot_size_y)
-		{
-			sy = app.scr_max_y - app.scr_put_dot_size_y;
-		}
-		if (sy < app.scr_min_y)
-		{
-			sy = app.scr_min_y;
-		}
-		return sy;
+		return scroll_center_get(y, size, app.scr_put_dot_size_y, app.scr_min_y, app.scr_max_y);
 	}
 
 	private void scroll_base_pos_get(GameLib app, int x, int y)
@@ -630,8 +561,8 @@ public partial class gameSystem
 		// Main and mini map scroll centred on a character (KEY_DIR_27 square) at (x, y).
 		app.scr_x = scroll_base_x_get(app, x, KEY_DIR_27);
 		app.scr_y = scroll_base_y_get(app, y, KEY_DIR_27);
-		app.mini_scr_x = Math.Max(app.scr_min_x, Math.Min(x + KEY_DIR_27 / 2 - app.mini_scr_put_dot_size_x / 2, app.scr_max_x - app.mini_scr_put_dot_size_x));
-		app.mini_scr_y = Math.Max(app.scr_min_y, Math.Min(y + KEY_DIR_27 / 2 - app.mini_scr_put_dot_size_y / 2, app.scr_max_y - app.mini_scr_put_dot_size_y));
+		app.mini_scr_x = scroll_center_get(x, KEY_DIR_27, app.mini_scr_put_dot_size_x, app.scr_min_x, app.scr_max_x);
+		app.mini_scr_y = scroll_center_get(y, KEY_DIR_27, app.mini_scr_put_dot_size_y, app.scr_min_y, app.scr_max_y);
 		app.map_rewrite_flg = 1;
 	}
 
@@ -692,19 +623,12 @@ public partial class gameSystem
 		}
 	}
 
-	/// <summary>
-	/// Reads resource name_NNN into data from ofs, at most size bytes (and no more than data
-	/// holds). Returns the byte count, or -1 after an error.
-	/// </summary>
 	private int res_data_read_dl(GameLib app, string name, int num, sbyte[] data, int size, int ofs, int mode)
 	{
+		// Resource name_NNN into data from ofs, at most size bytes; the byte count, or -1.
 		if (app.errNum != 0)
 		{
 			return -1;
-		}
-		if (size > data.Length - ofs)
-		{
-			size = data.Length - ofs;
 		}
 		return file_read(string.Format("{0}_{1:D3}", name, num), data, ofs, size);
 	}

@@ -66,7 +66,7 @@ public partial class gameSystem
 		int cx = x + game_disp_width / 8;
 		if ((item_dat_tbl[item][3] & (1 << chr)) == 0)
 		{
-			SprReqSub(all_img[app.all_idx[ptn]], px, py, app.all_ptn[ptn * 4], app.all_ptn[ptn * 4 + 1], app.all_ptn[ptn * 4 + 2], app.all_ptn[ptn * 4 + 3], 0, 0, 100, 100, 0, -1, 0, 100, KEY_DIR_ANA_ALL);
+			draw_ptn_sub2(app, ptn, px, py, 100, 100, 0, 100, KEY_DIR_ANA_ALL, 0, 0, 0, 0, 0, -1);
 			return;
 		}
 		draw_ptn(app, ptn, px, py);
@@ -116,15 +116,7 @@ public partial class gameSystem
 		int idx, chr, wepNo, src, x, y, type;
 		int cost = 0;
 		int bx = (game_disp_width - 640) / 2;
-		_drawImageNum(app, KEY_DIR_23, -((852 - game_disp_width) / 2), 0);
-		window_draw(app, bx + 159, 0, 322, KEY_DIR_SC_UP, 128);
-		gradation(app, 4, 404, game_disp_width - 8, 72, 4950347, 1915420);
-		window_draw(app, 0, 400, game_disp_width, 80, 8);
-		__setColor(app, 16777215);
-		setHutiColor(app, 0);
-		drawString_sub(app, japan ? "道\u3000場" : "Dojo", bx + 171, 10, 4);
-		draw_ptn(app, 150, bx + 159 + 162, 14);
-		draw_kazu(app, sint_get(app, app.scr_hensu, 242), 1, bx + 159 + 302, 14);
+		hall_head_draw(app, japan ? "道\u3000場" : "Dojo");
 		if (app.selEqu != 0)
 		{
 			// item_list_draw's level-transfer rows take the member from show_chr.
@@ -228,22 +220,13 @@ public partial class gameSystem
 			_drawString(japan ? "選んだ武器の愛着度を転移します。" : "Transfers the levels of the chosen weapons.", bx + KEY_DIR_4 + 75, 412);
 		}
 		_drawString(japan ? "費用は愛着度1Pにつき6Gです。" : "The fee is 6G per level point.", bx + KEY_DIR_4 + 75, 444);
-		if (app.selSys != 0)
+		if (app.selSys == 1)
 		{
-			fillRectPoly(0, 0, 0, game_disp_width, game_disp_height, 0, 1);
-			window_draw(app, 0, 189, game_disp_width, 103, 128);
-			__setColor(app, 16777215);
-			if (app.selSys == 1)
-			{
-				drawStringCenter(string.Format(japan ? "{0}Gで愛着度を転移しますか？" : "Transfer the levels for {0}G?", cost), game_disp_width / 2, 201);
-				yes_no_window(app, bx + 91, 232, app.selAsk, 0);
-			}
-			else
-			{
-				drawStringCenter(japan ? "愛着度を転移しました！" : "Weapon levels transferred!", game_disp_width / 2, 228);
-				draw_ptn(app, 253, game_disp_width - KEY_DIR_15, 262 + app.curTim);
-				sys_key_req(KEY_DIR_10, 0, 0, game_disp_width, game_disp_height, 1, 2);
-			}
+			hall_msg_draw(app, string.Format(japan ? "{0}Gで愛着度を転移しますか？" : "Transfer the levels for {0}G?", cost), true);
+		}
+		else if (app.selSys == 2)
+		{
+			hall_msg_draw(app, japan ? "愛着度を転移しました！" : "Weapon levels transferred!", false);
 		}
 	}
 
@@ -257,15 +240,7 @@ public partial class gameSystem
 	{
 		int idx, k, n, x, y, type, rankMax;
 		int bx = (game_disp_width - 640) / 2;
-		_drawImageNum(app, KEY_DIR_23, -((852 - game_disp_width) / 2), 0);
-		window_draw(app, bx + 159, 0, 322, KEY_DIR_SC_UP, 128);
-		gradation(app, 4, 404, game_disp_width - 8, 72, 4950347, 1915420);
-		window_draw(app, 0, 400, game_disp_width, 80, 8);
-		__setColor(app, 16777215);
-		setHutiColor(app, 0);
-		drawString_sub(app, japan ? "闘技場" : "Arena", bx + 171, 10, 4);
-		draw_ptn(app, 150, bx + 159 + 162, 14);
-		draw_kazu(app, sint_get(app, app.scr_hensu, 242), 1, bx + 159 + 302, 14);
+		hall_head_draw(app, japan ? "闘技場" : "Arena");
 		n = 0;
 		for (idx = 0; idx < KEY_DIR_MOVE; idx++)
 		{
@@ -328,30 +303,51 @@ public partial class gameSystem
 		}
 		__setColor(app, 16777215);
 		_drawString(string.Format(japan ? "参加費:{0}G" : "Entry fee: {0}G", tougijyou_sankahi_list[app.selGrp]), bx + KEY_DIR_4 + 75, 412);
-		if (app.selSys == 2 && app.selTyp == 0)
-		{
-			fillRectPoly(0, 0, 0, game_disp_width, game_disp_height, 0, 1);
-			window_draw(app, 0, 189, game_disp_width, 103, 128);
-			__setColor(app, 16777215);
-			drawStringCenter(string.Format(japan ? "参加費{0}Gを支払いますか？" : "Pay the {0}G entry fee?", tougijyou_sankahi_list[app.selGrp]), game_disp_width / 2, 201);
-			yes_no_window(app, bx + 91, 232, app.selAsk, 0);
-		}
 		if (app.selTyp != 0)
 		{
-			fillRectPoly(0, 0, 0, game_disp_width, game_disp_height, 0, 1);
-			window_draw(app, 0, 189, game_disp_width, 103, 128);
-			__setColor(app, 16777215);
-			drawStringCenter(japan ? "所持金が足りません!" : "Not enough money!", game_disp_width / 2, 228);
-			draw_ptn(app, 253, game_disp_width - KEY_DIR_15, 262 + app.curTim);
-			sys_key_req(KEY_DIR_10, 0, 0, game_disp_width, game_disp_height, 1, 2);
+			hall_msg_draw(app, japan ? "所持金が足りません!" : "Not enough money!", false);
+		}
+		else if (app.selSys == 2)
+		{
+			hall_msg_draw(app, string.Format(japan ? "参加費{0}Gを支払いますか？" : "Pay the {0}G entry fee?", tougijyou_sankahi_list[app.selGrp]), true);
 		}
 	}
 
-	/// <summary>
-	/// Selection of the point shop's top menu at row selGrp: the rows kakin_menu_draw shows, three,
-	/// and the review row (ITM_KAKIN_PHA_PT_REV) too while crack_flg is 0. Selection only: it
-	/// touches no points.
-	/// </summary>
+	// Backdrop, title window, help band and gold of the dojo and arena screens.
+	private void hall_head_draw(GameLib app, string title)
+	{
+		int bx = (game_disp_width - 640) / 2;
+		_drawImageNum(app, KEY_DIR_23, -((852 - game_disp_width) / 2), 0);
+		window_draw(app, bx + 159, 0, 322, KEY_DIR_SC_UP, 128);
+		gradation(app, 4, 404, game_disp_width - 8, 72, 4950347, 1915420);
+		window_draw(app, 0, 400, game_disp_width, 80, 8);
+		__setColor(app, 16777215);
+		setHutiColor(app, 0);
+		drawString_sub(app, title, bx + 171, 10, 4);
+		draw_ptn(app, 150, bx + 159 + 162, 14);
+		draw_kazu(app, sint_get(app, app.scr_hensu, 242), 1, bx + 159 + 302, 14);
+	}
+
+	// The darkened message band over those screens: a yes/no question on selAsk, or a notice that
+	// a touch anywhere (KEY_DIR_10) closes.
+	private void hall_msg_draw(GameLib app, string msg, bool ask)
+	{
+		fillRectPoly(0, 0, 0, game_disp_width, game_disp_height, 0, 1);
+		window_draw(app, 0, 189, game_disp_width, 103, 128);
+		__setColor(app, 16777215);
+		if (ask)
+		{
+			drawStringCenter(msg, game_disp_width / 2, 201);
+			yes_no_window(app, (game_disp_width - 640) / 2 + 91, 232, app.selAsk, 0);
+			return;
+		}
+		drawStringCenter(msg, game_disp_width / 2, 228);
+		draw_ptn(app, 253, game_disp_width - KEY_DIR_15, 262 + app.curTim);
+		sys_key_req(KEY_DIR_10, 0, 0, game_disp_width, game_disp_height, 1, 2);
+	}
+
+	// Cursor of the point shop's top menu at selGrp over the rows kakin_menu_draw shows: three, and
+	// the review row (ITM_KAKIN_PHA_PT_REV) too while crack_flg is 0.
 	private void kakin_sel_ctrl_init(GameLib app)
 	{
 		int max = 3;
