@@ -87,12 +87,12 @@ public partial class gameSystem
 	/// <summary>
 	/// The data of a new game: every flag and variable cleared, the hero alone in the party with
 	/// the default weapon (the one the carry-over gives an empty slot 330), each character at
-	/// level 1 with full HP and SP, no names entered, and the saved default difficulty.
+	/// level 1 with full HP and SP, no names entered, and the saved default difficulty. It starts
+	/// on the field and in the country that the script command clrsav gives back as the start.
 	/// </summary>
 	private void game_data_init(GameLib app)
 	{
 		int i, chr;
-		int[] equipTbl = new int[] { 330, 338, 334, 533 };
 		for (i = 0; i < 901; i++)
 		{
 			app.mem_flg[i] = app.scr_flg[i] = 0;
@@ -101,6 +101,8 @@ public partial class gameSystem
 		{
 			app.mem_hensu[i] = app.scr_hensu[i] = 0;
 		}
+		app.scr_hensu[267] = KEY_DIR_MOVE;
+		app.scr_hensu[229] = KEY_DIR_MOVE;
 		// The "none" values the code tests for: no follow-up event, no jump label, no found item.
 		app.scr_hensu[245] = 9999;
 		app.scr_hensu[545] = 9999;
@@ -112,7 +114,7 @@ public partial class gameSystem
 			app.scr_hensu[269 + chr] = (short)(chr == 0 ? 0 : -1);
 			for (i = 0; i < 4; i++)
 			{
-				app.scr_hensu[equipTbl[i] + chr] = -1;
+				app.scr_hensu[soubi_idx_tbl[i] + chr] = -1;
 			}
 			name_data_set(app, string.Empty, chr);
 			lvup_dat_set(app, chr, 2);
@@ -121,13 +123,10 @@ public partial class gameSystem
 		{
 			name_str_set(app, i);
 		}
-		// Given as initial equipment, so no stock is taken.
+		// Given as initial equipment, so no stock is taken; the hero's HP and SP follow it.
 		item_soubi(app, 0, 9999, 0, KEY_DIR_ANA_ALL3);
-		for (chr = 0; chr < 4; chr++)
-		{
-			sint_set(app, app.scr_hensu, 278 + (chr << 1), chr_hp_get(app, chr, 0));
-			app.scr_hensu[286 + chr] = (short)(app.scr_hensu[290 + chr] + app.scr_hensu[306 + chr] + app.scr_hensu[294 + chr]);
-		}
+		sint_set(app, app.scr_hensu, 278, chr_hp_get(app, 0, 0));
+		app.scr_hensu[286] = (short)(app.scr_hensu[290] + app.scr_hensu[306] + app.scr_hensu[294]);
 	}
 
 	/// <summary>
@@ -268,9 +267,10 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Carries out the request that the frame left in scr_hensu[6]: 1 back to the title (the
-	/// "Return to title?" answer of the system menu), 6 the map change of a warp to worpMap (field
-	/// × 4 + place) once the closing effect is over, 3 the warps -64 to -60 that end the game,
-	/// which go to the screens after the ending (phase 50, then the clear save).
+	/// "Return to title?" answer of the system menu, on the field or in battle), 6 the map change
+	/// of a warp to worpMap (field × 4 + place, 207 the map in use) once the closing effect is
+	/// over, 3 the warps -64 to -60 that end the game, which go to the screens after the ending
+	/// (phase 50, then the clear save).
 	/// </summary>
 	private void game_end_chk(GameLib app)
 	{
@@ -280,16 +280,13 @@ public partial class gameSystem
 			app.scr_hensu[6] = 0;
 			app.mnuFlg = 0;
 			app.cptDrw = 0;
-			// Points spent on a continue are kept, as q_select does on the way to the title.
+			// The title reloads the points, so a continue paid in this battle is saved first.
 			if (app.btl_shouhi_agp_num != 0)
 			{
-				sint_add(app, app.kakin_hensu, 0, app.btl_shouhi_agp_num);
-				data_idx_save_short(app, app.kakin_hensu, 5, 0, app.kakin_hensu.Length);
+				kakin_point_add(app, app.btl_shouhi_agp_num);
 				app.btl_shouhi_agp_num = 0;
 			}
-			menu_bup_clear(app);
 			app.gamPha = 5;
-			app.not_flip_cnt = 2;
 			return;
 		}
 		if ((req != 3 && req != 6) || app.efe_wait_pha == 1)
@@ -305,8 +302,11 @@ public partial class gameSystem
 		else if (app.gamPha != 11)
 		{
 			// A jump that already set phase 11 (world map jump) has chosen the map itself.
-			app.scr_hensu[267] = (short)((app.worpMap & 255) >> 2);
-			app.scr_hensu[268] = (short)(app.worpMap & 3);
+			if (app.worpMap != 207)
+			{
+				app.scr_hensu[267] = (short)((app.worpMap & 255) >> 2);
+				app.scr_hensu[268] = (short)(app.worpMap & 3);
+			}
 			app.mnuFlg = 0;
 			app.gamPha = 11;
 		}
@@ -322,22 +322,34 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Reads the map's scroll stop areas into scr_stop (file mbin2_, beside the tiles in mbin_ and
-	/// mbin1_ and the enemies in mbin4_): a little-endian count, then x1, y1, x2, y2 in cells per
+	/// Records of the map in pack mbin{no}_ (entry as for the tiles in mbin_ and mbin1_, the
+	/// enemies in mbin4_): a little-endian count, then size bytes each from any_buff[2]. Returns
+	/// the count, at most max.
+	/// </summary>
+	private int map_rec_read(GameLib app, int no, int map_num, int pla_num, int size, int max)
+	{
+		short[] tbl = map_ptn_chg_tbl[map_idx_get(app, map_num, pla_num)];
+		// A missing pack leaves read_buff as it was: with its header cleared it gives no records
+		// rather than those of the last pack read.
+		Array.Clear(app.read_buff, 0, tbl[1] * 4 + 8);
+		int n = dataset_read_name(app, string.Format("mbin{0}_{1:D3}", no, tbl[0]), tbl[1], app.any_buff, 0);
+		if (n < 2)
+		{
+			return 0;
+		}
+		return Math.Min((app.any_buff[0] & 0xff) + ((app.any_buff[1] & 0xff) << 8), Math.Min(max, (n - 2) / size));
+	}
+
+	/// <summary>
+	/// Reads the map's scroll stop areas into scr_stop (pack mbin2_): x1, y1, x2, y2 in cells per
 	/// area, x2 and y2 excluded, kept inside the map's limits. The field map's areas move with its
 	/// 12-cell border. The area where the player will stand (continue or warp target) applies.
 	/// </summary>
 	private void map_stop_get(GameLib app, int map_num, int pla_num)
 	{
-		int idx = map_idx_get(app, map_num, pla_num);
-		int ofs = idx == 0 ? 12 * app.map_cel_size : 0;
+		int ofs = map_idx_get(app, map_num, pla_num) == 0 ? 12 * app.map_cel_size : 0;
 		int i, k, v;
-		int cnt = 0;
-		int n = dataset_read_name(app, string.Format("mbin2_{0:D3}", map_ptn_chg_tbl[idx][0]), map_ptn_chg_tbl[idx][1], app.any_buff, 0);
-		if (n >= 2)
-		{
-			cnt = Math.Min((app.any_buff[0] & 0xff) + ((app.any_buff[1] & 0xff) << 8), Math.Min(app.scr_stop.Length, (n - 2) / 4));
-		}
+		int cnt = map_rec_read(app, 2, map_num, pla_num, 4, app.scr_stop.Length);
 		for (i = 0; i < cnt; i++)
 		{
 			for (k = 0; k < 4; k++)
@@ -399,7 +411,6 @@ public partial class gameSystem
 		app.scr_min_y = min_y;
 		app.scr_max_x = max_x;
 		app.scr_max_y = max_y;
-		app.map_stop_err_sizex = (short)(max_x - min_x);
 		app.map_stop_err_flg = 0;
 		app.map_stop_err_ofx = 0;
 		if (max_x - min_x < app.scr_put_dot_size_x)
@@ -411,31 +422,25 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Reads the map's own warps into map_worp (file mbin3_): a little-endian count, then 10 bytes
-	/// per warp as gameSystem.58.cs reads them (cell x, y, facing, size x, y, target x, y, -, target
-	/// size x, y). They are made into warp characters once per map, so map_worp_make_flg starts
-	/// over. On the field map the warp's own cell moves with the 12-cell border.
+	/// Reads the map's own warps into map_worp (pack mbin3_): 10 bytes per warp as gameSystem.58.cs
+	/// reads them (cell x, y, facing, size x, y, target x, y, -, target size x, y). They are made
+	/// into warp characters once per map, so map_worp_make_flg starts over. On the field map the
+	/// cells move with the 12-cell border.
 	/// </summary>
 	private void map_worp_get(GameLib app, int map_num, int pla_num)
 	{
-		int idx = map_idx_get(app, map_num, pla_num);
 		int i, k;
-		int cnt = 0;
-		int n = dataset_read_name(app, string.Format("mbin3_{0:D3}", map_ptn_chg_tbl[idx][0]), map_ptn_chg_tbl[idx][1], app.any_buff, 0);
-		if (n >= 2)
-		{
-			cnt = Math.Min((app.any_buff[0] & 0xff) + ((app.any_buff[1] & 0xff) << 8), Math.Min(app.map_worp.Length, (n - 2) / 10));
-		}
+		int ofs = map_idx_get(app, map_num, pla_num) == 0 ? 12 : 0;
+		int cnt = map_rec_read(app, 3, map_num, pla_num, 10, app.map_worp.Length);
 		for (i = 0; i < cnt; i++)
 		{
 			for (k = 0; k < 10; k++)
 			{
 				app.map_worp[i][k] = app.any_buff[2 + i * 10 + k];
-			}
-			if (idx == 0)
-			{
-				app.map_worp[i][0] = (sbyte)((app.map_worp[i][0] & 0xff) + 12);
-				app.map_worp[i][1] = (sbyte)((app.map_worp[i][1] & 0xff) + 12);
+				if (k == 0 || k == 1 || k == 5 || k == 6)
+				{
+					app.map_worp[i][k] = (sbyte)((app.map_worp[i][k] & 0xff) + ofs);
+				}
 			}
 		}
 		app.map_worp_cnt = (sbyte)cnt;
@@ -443,18 +448,30 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// One field frame after run_scr. A script opens a screen with 247 = screen and 246 = 2: it is
-	/// set up once (246 becomes 3, as for a shop opened that way) and takes the input until it
-	/// leaves with 246 = 1, 247 = 0. Screens, after the key window's list in gameSystem.14.cs: 3
-	/// item input, 5 dojo, 6 point shop review, 7 arena, 8 orb fusion, 9 point shop. Otherwise the
-	/// scroll follows the view character and the map is drawn; cock_disp draws the cptDrw layers.
+	/// One field frame after run_scr. The script's \G command waits with 246 = 2 and 247 = g
+	/// (msg_game_set) until 246 is 1. It is taken once (246 becomes 3): by the shop the script
+	/// built in 537, which select_shop_item ends so, else by a screen, which takes the input until
+	/// it leaves with 246 = 1, 247 = 0. Screens, after the key window's list in
+	/// gameSystem.14.cs: 3 item input, 5 dojo, 6 point shop review, 7 arena, 8 orb fusion, 9 point
+	/// shop. Any other g is a battle against group p (519) on field f, as btl_main and
+	/// paint_battle_exit read 246 and 247, whose end sets 246 to 1. Otherwise the scroll follows
+	/// the view character and the map is drawn; cock_disp draws the cptDrw layers.
 	/// </summary>
 	private void paint_scr(GameLib app)
 	{
 		int i;
 		int cnt = 0;
 		int call = app.scr_hensu[247];
-		if (app.scr_hensu[246] == 2 && (call == 3 || (call >= 5 && call <= 9)))
+		bool screen = call == 3 || (call >= 5 && call <= 9);
+		if (app.scr_hensu[246] == 2 && (app.scr_hensu[537] != 0 || !screen))
+		{
+			app.scr_hensu[246] = 3;
+			if (app.scr_hensu[537] == 0)
+			{
+				app.gamPha = KEY_DIR_19;
+			}
+		}
+		if (app.scr_hensu[246] == 2)
 		{
 			app.scr_hensu[246] = 3;
 			app.selTyp = 0;
@@ -528,6 +545,10 @@ public partial class gameSystem
 				drag_button_init(0, 1, 272, 79, app.have_item_list_max, 3, 2, null);
 				break;
 			}
+		}
+		if (app.scr_hensu[246] == 3 && app.scr_hensu[537] != 0)
+		{
+			select_shop_item(app, app.scr_hensu[537]);
 		}
 		if (app.scr_hensu[246] != 3 || app.scr_hensu[537] != 0)
 		{

@@ -170,6 +170,32 @@ public class SaveAndFieldTests : IDisposable
 		Assert.Equal(0, Sint(h, 242));
 		Assert.Equal(new short[] { 0, 0, 0, 0 }, h.Skip(250).Take(4));
 		Assert.Equal(new short[] { 9999, 9999, -1, 2 }, new[] { h[245], h[545], h[428], h[665] });
+		// The start field and country, as the script command clrsav gives them back.
+		Assert.Equal(new short[] { 12, 0, 12 }, new[] { h[267], h[268], h[229] });
+	}
+
+	[Fact]
+	public void ScriptGameCommandWithNoScreenStartsTheBattle()
+	{
+		app.gamPha = gameSystem.KEY_DIR_0;
+		app.scr_hensu[246] = 2;
+		app.scr_hensu[247] = 2;
+		Call("paint_scr", app);
+		Assert.Equal((32, 3), (app.gamPha, (int)app.scr_hensu[246]));
+	}
+
+	[Theory]
+	[InlineData(13, 3, 1)]   // field 3, place 1
+	[InlineData(207, 5, 2)]  // the map in use, reloaded
+	public void WarpToAnotherMapLoadsItsFieldAndPlace(int worpMap, int field, int place)
+	{
+		app.gamPha = gameSystem.KEY_DIR_0;
+		app.scr_hensu[267] = 5;
+		app.scr_hensu[268] = 2;
+		app.scr_hensu[6] = 6;
+		app.worpMap = (short)worpMap;
+		Call("game_end_chk", app);
+		Assert.Equal(new[] { 11, field, place, 0 }, new[] { app.gamPha, app.scr_hensu[267], app.scr_hensu[268], app.scr_hensu[6] });
 	}
 
 	[Fact]
