@@ -336,7 +336,7 @@ public partial class gameSystem {
                             if (btl_chr_move_y[a] <= 7) {
                                 f = pos_x_get(app, a, (int)btl_chr_down_x[a]) + app.btl_scr_ofs_x + app.btl_scr_ofs_x2;
                                 g = (int)btl_chr_down_y[a] - z;
-                                draw_kazu_img(app, 9 - app.btl_chr_stat_counter[a][3], 1, f - 3, g - 5 - b, 0, 1);
+                                draw_kazu_img(app, 9 - app.btl_chr_stat_counter[a][16], 1, f - 3, g - 5 - b, 0, 1);
                             }
                         }
                     }
@@ -636,7 +636,7 @@ public partial class gameSystem {
                         if (g < 63) {
                             g = 63;
                         }
-                        draw_kazu_img(app, 9 - app.btl_chr_stat_counter[a][3], 1, (int)app.mov_chr_x[a] - 6 + (int)app.btl_chr_width[a] / 2 * emy_draw_rate_get(app, a) / 100, g, 0, 1);
+                        draw_kazu_img(app, 9 - app.btl_chr_stat_counter[a][16], 1, (int)app.mov_chr_x[a] - 6 + (int)app.btl_chr_width[a] / 2 * emy_draw_rate_get(app, a) / 100, g, 0, 1);
                     }
                 }
                 a++;
