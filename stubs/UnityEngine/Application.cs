@@ -31,12 +31,10 @@ namespace UnityEngine
 		// Read by the player, which ends when the game asks to quit.
 		public static bool quitRequested { get; private set; }
 
-		public static string lastOpenedURL { get; private set; }
-
 		public static void Quit() => quitRequested = true;
 
-		// Opens nothing; it keeps the address.
-		public static void OpenURL(string url) => lastOpenedURL = url;
+		// Opens nothing: there is no browser.
+		public static void OpenURL(string url) { }
 	}
 
 	public static class Time
@@ -48,7 +46,6 @@ namespace UnityEngine
 		// Time at the start of this frame; a frame counts at most a third of a second, as in Unity.
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static int frameCount { get; private set; }
 
 		private static float lastRealtime;
 
@@ -59,7 +56,6 @@ namespace UnityEngine
 			deltaTime = Math.Min(now - lastRealtime, 1f / 3f);
 			lastRealtime = now;
 			time += deltaTime;
-			frameCount++;
 		}
 	}
 
@@ -71,8 +67,6 @@ namespace UnityEngine
 	public static class Handheld
 	{
 		// No motor here; it counts the requests.
-		public static int vibrations { get; private set; }
-
-		public static void Vibrate() => vibrations++;
+		public static void Vibrate() { }
 	}
 }

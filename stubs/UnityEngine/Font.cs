@@ -95,13 +95,8 @@ namespace UnityEngine
 	{
 		public static GUISkin skin { get; set; } = new GUISkin();
 		public static Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
-		public static string lastLabel { get; private set; }
-		public static Rect lastLabelPosition { get; private set; }
 
-		public static void Label(Rect position, string text)
-		{
-			lastLabelPosition = position;
-			lastLabel = text;
-		}
+		// Draws nothing: the renderer is not rebuilt.
+		public static void Label(Rect position, string text) { }
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 
 	public enum FilterMode { Point = 0, Bilinear = 1 }
 
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public enum TextureFormat { ARGB32 = 5 }
 
@@ -73,8 +72,6 @@ namespace UnityEngine
 		}
 
 		public void SetTriangles(int[] triangles, int submesh) => subMeshes[submesh] = triangles;
-
-		public int[] GetTriangles(int submesh) => subMeshes[submesh];
 	}
 
 	public class MeshFilter : Component
@@ -118,7 +115,6 @@ namespace UnityEngine
 		public int width { get; protected set; }
 		public int height { get; protected set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
 		public uint updateCount { get; protected set; }
 	}
 
