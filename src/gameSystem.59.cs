@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Xml.XPath;
 using System.Xml.Schema;
 using UnityEngine;
-using Random = UnityEngine.Random;
 /// <summary>
 /// アプリケーションクラス
 /// </summary>

@@ -102,10 +102,6 @@ namespace UnityEngine
 		public int vertical => top + bottom;
 	}
 
-	// Named by a using alias in the scripts; none of them calls a member of it.
-	public static class Random
-	{
-	}
 
 	public static class Mathf
 	{
