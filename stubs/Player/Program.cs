@@ -88,7 +88,7 @@ public static class Player
 	}
 
 	// MainCamera (Camera, AudioSource, GSYS) with its child SEObject (AudioSource), and Particle,
-	// whose ParticleScript copies a particle prefab that is kept out of the frame loop.
+	// whose ParticleScript copies a one-shot particle prefab that is kept out of the frame loop.
 	public static GameObject BuildScene()
 	{
 		GameObject main = new GameObject("MainCamera");
@@ -98,7 +98,7 @@ public static class Player
 		se.AddComponent<AudioSource>();
 		se.transform.parent = main.transform;
 		GameObject prefab = new GameObject("particle");
-		prefab.AddComponent<ParticleSystem>();
+		prefab.AddComponent<ParticleSystem>().loop = false;
 		prefab.AddComponent<StarParticleController>();
 		GameObject particle = new GameObject("Particle");
 		particle.AddComponent<ParticleScript>().particle = prefab;

@@ -1,11 +1,16 @@
-// Stands in for the game's native binding plug-in: no store, no network, no controller. Purchases
-// answer unpaid, the tamper check reports failure, and requests are only recorded.
+// Stands in for the game's native binding plug-in: no store, no controller. Purchases answer
+// unpaid, the tamper check reports failure, the network check asks this machine, and requests are
+// only recorded.
+using System.Net.NetworkInformation;
 using UnityEngine;
 
 public static class Binding
 {
 	// Points the purchase dialog adds: 0 here; only a test's own call sets another answer.
 	public static int pointsAddedForTests;
+
+	// True makes the network check answer "no network"; only a test's own call sets it.
+	public static bool noNetworkForTests;
 
 	// The last purchase request (buy or chk).
 	public static string pointRequest { get; private set; }
@@ -43,7 +48,8 @@ public static class Binding
 	// Nonzero means the tamper check failed; here it always fails.
 	public static int crack_chk() => 1;
 
-	public static bool netWorkCheck() => false;
+	// Whether this machine has a network interface up (loopback and tunnels aside).
+	public static bool netWorkCheck() => !noNetworkForTests && NetworkInterface.GetIsNetworkAvailable();
 
 	public static int xplay_chk() => 0;
 

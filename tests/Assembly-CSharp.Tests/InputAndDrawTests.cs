@@ -22,6 +22,7 @@ public class InputAndDrawTests : IDisposable
         SoundDriver.init_flg = 0;
         SoundDriver.pause_flg = 0;
         SoundDriver.resume_no = -1;
+        Binding.noNetworkForTests = false;
     }
 
     private static object Call(object o, string name, params object[] a)
@@ -338,6 +339,7 @@ public class InputAndDrawTests : IDisposable
     {
         gameSystem gs = Game();
         gameSystem.GameLib f = gs.gameLibWork;
+        Binding.noNetworkForTests = true;
         Call(gs, "web_view_req", "http://page.example/", 40, 30, 400, 300);
         // Game area to screen pixels at 4/3: right and bottom margins from the far edges.
         Assert.Equal((53, 40, 373, 200), (gs.web_view_ml, gs.web_view_mt, gs.web_view_mr, gs.web_view_md));

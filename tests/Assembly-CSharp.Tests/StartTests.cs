@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Globals;
 using UnityEngine;
 using Xunit;
@@ -46,5 +47,35 @@ public class StartTests
 			Frames(prefab, started, 10, KeyCode.P);
 		}
 		Assert.Equal(13, app.gamPha);
+	}
+
+	[Fact]
+	public void AResumeOnTheTitleReloadsTheMapImagesAndTheMusicComesBack()
+	{
+		if (Directory.Exists(Application.persistentDataPath))
+		{
+			Directory.Delete(Application.persistentDataPath, true);
+		}
+		GameObject prefab = Player.BuildScene();
+		HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
+		Player.StartNew(prefab, started);
+		Frames(prefab, started, 100);
+		Player.Frame(prefab, started, new KeyCode[0], new Vector2(480f, 320f));
+		Frames(prefab, started, 20);
+		AudioSource music = GlobalState.main_camear.audio;
+		Assert.True(music.isPlaying);
+
+		// As the player sends it: pause, frames, resume.
+		GSYS sys = GlobalState.base_camera.GetComponent<GSYS>();
+		MethodInfo pause = typeof(GSYS).GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.NonPublic);
+		pause.Invoke(sys, new object[] { true });
+		Frames(prefab, started, 5);
+		Assert.False(music.isPlaying);
+		pause.Invoke(sys, new object[] { false });
+		Frames(prefab, started, 40);
+		Assert.Equal(0, GlobalState.game_system.map_img_set_flg);
+		Assert.NotNull(gameSystem.TextureTable[199]);
+		Assert.True(music.isPlaying);
+		Assert.Equal(7, GlobalState.game_system.gameLibWork.gamPha);
 	}
 }
