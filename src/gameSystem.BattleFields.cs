@@ -38,9 +38,11 @@ public partial class gameSystem
     public short[][] idling_ptn_tbl = Enumerable.Range(0, 4).Select(i => new short[] { 2, 0 }).ToArray();
     public short[][] face_pos_tbl = Enumerable.Range(0, 4).Select(i => new short[4]).ToArray();
     public int[] chr_name_col = new int[10];
-    // Levels 0..98 by the six stats, growth ranks, per-member corrections.
-    public short[][] stat_tbl = Enumerable.Range(0, 99).Select(i => new short[6]).ToArray();
-    public short[] lvup_par_tbl = new short[1];
+    // Levels 0..98 by the six stats (HP, SP, strength, defence, intelligence, speed), growth
+    // ranks, per-member corrections. Placeholder rows: each level adds the same amounts.
+    public short[][] stat_tbl = Enumerable.Range(0, 99).Select(i => new short[] { (short)(30 + 10 * i), (short)(10 + 3 * i), (short)(8 + 2 * i), (short)(6 + 2 * i), (short)(5 + 2 * i), (short)(5 + 2 * i) }).ToArray();
+    // Rank 0, the rank of every member, takes the level's row as it is.
+    public short[] lvup_par_tbl = new short[] { 100 };
     public sbyte[][] chr_up_rank = Enumerable.Range(0, 4).Select(i => new sbyte[6]).ToArray();
     public short[][] chr_stat_hosei = Enumerable.Range(0, 4).Select(i => new short[6]).ToArray();
     public short[] chr_ptn_idx_tbl = new short[70];
@@ -65,9 +67,11 @@ public partial class gameSystem
     public short[] bup_all8_ptn = new short[32 * 4 + 1];
 
     // Skills: 197 names, one closing row (ids at or past Length - 1 are out of range).
-    public short[][] skill_data_tbl = Enumerable.Range(0, 198).Select(i => new short[14]).ToArray();
-    // Weapons 52..143, each member's 23 in turn, each row closed by one skipped entry.
-    public short[][] wep_use_skill_tbl = Enumerable.Range(0, 92).Select(i => new short[1]).ToArray();
+    // Skill 0, the hero's first: SP cost (column 0) 4 and power (column 7) 150 %.
+    public short[][] skill_data_tbl = Enumerable.Range(0, 198).Select(i => i == 0 ? new short[] { 4, 0, 0, 0, 0, 0, 0, 150, 0, 0, 0, 0, 0, 0 } : new short[14]).ToArray();
+    // Weapons 52..143, each member's 23 in turn, each row closed by one skipped entry. Entries
+    // number the member's skills from 1: weapons 52..54 teach the hero skill 0.
+    public short[][] wep_use_skill_tbl = Enumerable.Range(0, 92).Select(i => i < 3 ? new short[] { 1, 0 } : new short[1]).ToArray();
 
     // Monsters: 172 names; monster_skill_tbl rows by monster data column 18 less one (and 28, 30).
     public short[][] monster_dat_tbl2 = Enumerable.Range(0, 172).Select(i => new short[5]).ToArray();
@@ -95,23 +99,28 @@ public partial class gameSystem
     public sbyte[][] trwTbl = Enumerable.Range(0, 6).Select(i => new sbyte[] { -1, -1 }).ToArray();
 
     // Encyclopedia order: 11 kana (-2..-12) or 23 letter (-2..-24) headings and 172 monsters,
-    // closed by one skipped entry; heading positions, the English ones ending at 9999.
-    public short[] mon_zukan_narabi_tbl = new short[11 + 172 + 1];
+    // closed by one skipped entry; heading positions, the English ones ending at 9999. Placeholder
+    // order: a heading every 17 rows, the monsters in id order between them.
+    public short[] mon_zukan_narabi_tbl = Enumerable.Range(0, 11 + 172).Select(i => (short)(i % 17 == 0 ? -2 - i / 17 : i - i / 17 - 1)).Append((short)0).ToArray();
     public short[] e_mon_zukan_narabi_tbl = new short[23 + 172 + 1];
-    public int[] mon_zukan_atama_tbl = new int[11 + 1];
+    public int[] mon_zukan_atama_tbl = Enumerable.Range(0, 11).Select(i => 17 * i).Append(0).ToArray();
     public int[] e_mon_zukan_atama_tbl = Enumerable.Repeat(0, 23).Append(9999).ToArray();
 
     // Items 0..299: 0 consumables, 52 weapons, 144 armour, 196 accessories, 265 key items.
     public short[] item_base_tbl = new short[] { 0, KEY_DIR_ANA_ALL3, 144, 196, 265 };
     public short[] item_col_tbl = new short[5];
-    public sbyte[][] item_dat_tbl = Enumerable.Range(0, 300).Select(i => new sbyte[4]).ToArray();
-    public int[][] item_effect_no_tbl = Enumerable.Range(0, 300).Select(i => new int[4]).ToArray();
+    // Flags (kind bits 1 weapon, 4 armour, 2 and 8 accessories; 16 usable from the menu), member,
+    // effect type, members who may wear it (bit per member). Items 0 and 1 heal HP (types 1 and 2); weapons 52..54 are the
+    // hero's.
+    public sbyte[][] item_dat_tbl = Enumerable.Range(0, 300).Select(i => i <= 1 ? new sbyte[] { 16, 0, (sbyte)(i + 1), 0 } : i >= 52 && i <= 54 ? new sbyte[] { 1, 0, 0, 1 } : new sbyte[4]).ToArray();
+    // Battle use: column 1 flags (1 heals HP), column 2 amount, column 3 skill.
+    public int[][] item_effect_no_tbl = Enumerable.Range(0, 300).Select(i => i <= 1 ? new int[] { 0, 1, 0, 0 } : new int[4]).ToArray();
     public int[] item_price_tbl = new int[300];
     public int[] item_shop_tbl = new int[265];
     // 49 (price, item) pairs.
     public short[] item_guild_shop_tbl = new short[98];
     // Effect types 1..5, 6..10, 11..14 (HP row, SP row) and 54..58.
-    public short[] item_heal_hp_add_tbl = new short[5];
+    public short[] item_heal_hp_add_tbl = new short[] { 10, 20, 0, 0, 0 };
     public short[] item_heal_mp_add_tbl = new short[5];
     public short[][] item_heal_hmp_add_tbl = new short[][] { new short[4], new short[4] };
     public short[] item_skill_gage_add_tbl = new short[5];
@@ -124,7 +133,9 @@ public partial class gameSystem
     // 338 against 533 for an accessory that takes both. Mode n takes kind bit 1 << n.
     public short[] soubi_idx_tbl = new short[] { 330, 338, 334, 533 };
     public sbyte[] soubi_type_tbl = new sbyte[] { 0, 1, 2, 3 };
-    public short[] wep_str_tbl = new short[92];
+    // Strength of weapons 52..143, defence of armour 144..195; placeholders for the hero's first
+    // three weapons.
+    public short[] wep_str_tbl = new short[] { 3, 6, 10 }.Concat(new short[92 - 3]).ToArray();
     public short[] amr_def_tbl = new short[52];
     // Items 52..264.
     public short[][] equ_up_stat_tbl = Enumerable.Range(0, 213).Select(i => new short[6]).ToArray();

@@ -1,3 +1,5 @@
+using System.Linq;
+
 /// <summary>
 /// Effect playback state of gameSystem: the 60-slot effect buffer, the parsed effect file and the
 /// move, rotate, circle, rectangle and line parameters of the command being played.
@@ -83,8 +85,8 @@ public partial class gameSystem
     public bool efe_cam_idx_off_flg;
     // Image anchors, two per pattern: 80, 26, 26, 5, 1 and 1 patterns of effect images 0..5.
     public short[] efe_tex_center = new short[278];
-    // Next-level experience for levels 0..97.
-    public int[] ply_next_lv = new int[98];
+    // Next-level experience for levels 0..97; placeholders, 20 more for each level.
+    public int[] ply_next_lv = Enumerable.Range(0, 98).Select(i => 20 * (i + 1)).ToArray();
 
     // Move command.
     public short efe_mov_ani_sstd;

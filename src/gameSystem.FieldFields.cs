@@ -85,7 +85,7 @@ public partial class gameSystem
     public static string[] e_sys_menu_setume = Enumerable.Repeat("", 6).ToArray();
 
     // Quests: 75 main and 24 sub in list order, five description lines each.
-    public short[] quest_narabi_tbl = new short[99];
+    public short[] quest_narabi_tbl = Enumerable.Range(0, 99).Select(i => (short)i).ToArray();
     public static string[] quest_name_tbl = Enumerable.Repeat("", 99).ToArray();
     public static string[] e_quest_name_tbl = Enumerable.Repeat("", 99).ToArray();
     public static string[][] quest_setumei_tbl = Enumerable.Range(0, 99).Select(i => Enumerable.Repeat("", 5).ToArray()).ToArray();

@@ -85,10 +85,11 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// The data of a new game: every flag and variable cleared, the hero alone in the party with
-	/// the default weapon (the one the carry-over gives an empty slot 330), each character at
-	/// level 1 with full HP and SP, no names entered, and the saved default difficulty. It starts
-	/// on the field and in the country that the script command clrsav gives back as the start.
+	/// The data of a new game: every flag and variable cleared, no weapon owned but the hero's
+	/// default weapon (the one the carry-over gives an empty slot 330), the hero alone in the party
+	/// with it, each character at level 1 with full HP and SP, no names entered, and the saved
+	/// default difficulty. It starts on the field and in the country that the script command
+	/// clrsav gives back as the start.
 	/// </summary>
 	private void game_data_init(GameLib app)
 	{
@@ -123,6 +124,12 @@ public partial class gameSystem
 		{
 			name_str_set(app, i);
 		}
+		// Weapon levels (689 + weapon - 52): -1 is a weapon never owned; the hero owns the first.
+		for (i = 689; i <= 780; i++)
+		{
+			app.scr_hensu[i] = -1;
+		}
+		app.scr_hensu[689] = 0;
 		// Given as initial equipment, so no stock is taken; the hero's HP and SP follow it.
 		item_soubi(app, 0, 9999, 0, KEY_DIR_ANA_ALL3);
 		sint_set(app, app.scr_hensu, 278, chr_hp_get(app, 0, 0));

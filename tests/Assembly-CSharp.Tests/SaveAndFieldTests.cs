@@ -30,7 +30,7 @@ public class SaveAndFieldTests : IDisposable
 
 	private int Sint(short[] d, int idx) => (int)Call("sint_get", app, d, idx);
 
-	// Level 1 tables: HP 100 + 10 * chr, SP 20 + chr, so a new character has something to fill.
+	// Corrections of 100 + 10 * chr HP and 20 + chr SP on the level-1 row (30 HP, 10 SP).
 	private void StatTables()
 	{
 		for (int c = 0; c < 4; c++)
@@ -137,8 +137,8 @@ public class SaveAndFieldTests : IDisposable
 		Assert.Equal(new[] { names[0], names[2], "", "" }, app.sav_tmp_dat_name[0]);
 		// Character 2 as ply_stat_one_draw mode 10 reads it: HP, max HP, SP max, level, status.
 		Assert.Equal(50, (d[21 + 4] & 0xffff) + ((d[22 + 4] & 0xffff) << 16));
-		Assert.Equal(120, (d[51 + 4] & 0xffff) + ((d[52 + 4] & 0xffff) << 16));
-		Assert.Equal(new short[] { 3, 22, 3, 7 }, new[] { d[15 + 2], d[59 + 2], d[39 + 2], d[65 + 2] });
+		Assert.Equal(150, (d[51 + 4] & 0xffff) + ((d[52 + 4] & 0xffff) << 16));
+		Assert.Equal(new short[] { 3, 32, 3, 7 }, new[] { d[15 + 2], d[59 + 2], d[39 + 2], d[65 + 2] });
 		Assert.Equal(new short[] { 2, 30, 1 }, new[] { d[71], d[74], d[75] });
 	}
 
@@ -162,9 +162,9 @@ public class SaveAndFieldTests : IDisposable
 		Assert.Equal(new short[] { -1, -1, -1 }, new[] { h[338], h[334], h[533] });
 		for (int c = 0; c < 4; c++)
 		{
-			Assert.Equal(100 + 10 * c, Sint(h, 278 + 2 * c));
-			Assert.Equal(100 + 10 * c, (int)Call("chr_hp_get", app, c, 0));
-			Assert.Equal(20 + c, h[286 + c]);
+			Assert.Equal(130 + 10 * c, Sint(h, 278 + 2 * c));
+			Assert.Equal(130 + 10 * c, (int)Call("chr_hp_get", app, c, 0));
+			Assert.Equal(30 + c, h[286 + c]);
 			Assert.Equal(30, Sint(h, 668 + 2 * c));
 		}
 		Assert.Equal(0, Sint(h, 242));
