@@ -106,8 +106,11 @@ public partial class gameSystem
     public short[] item_col_tbl = new short[5];
     public sbyte[][] item_dat_tbl = Enumerable.Range(0, 300).Select(i => new sbyte[4]).ToArray();
     public int[][] item_effect_no_tbl = Enumerable.Range(0, 300).Select(i => new int[4]).ToArray();
-    public int[] item_price_tbl = new int[300];
-    public int[] item_shop_tbl = new int[265];
+    // Shop n sells the items whose item_shop_tbl bit 1 << n is set, as scr_hensu[244] picks
+    // items (0) or equipment (1); a sale pays half the price. Placeholder: shop 1 sells item 1
+    // for 20G and weapons 53 and 54 for 100G and 300G.
+    public int[] item_price_tbl = Enumerable.Range(0, 300).Select(i => i == 1 ? 20 : i == 53 ? 100 : i == 54 ? 300 : 0).ToArray();
+    public int[] item_shop_tbl = Enumerable.Range(0, 265).Select(i => i == 1 || i == 53 || i == 54 ? 1 << 1 : 0).ToArray();
     // 49 (price, item) pairs.
     public short[] item_guild_shop_tbl = new short[98];
     // Effect types 1..5, 6..10, 11..14 (HP row, SP row) and 54..58.
@@ -115,8 +118,9 @@ public partial class gameSystem
     public short[] item_heal_mp_add_tbl = new short[5];
     public short[][] item_heal_hmp_add_tbl = new short[][] { new short[4], new short[4] };
     public short[] item_skill_gage_add_tbl = new short[5];
-    // Orbs 196..199 and 200..209.
-    public short[][] gousei_orb_tblB = Enumerable.Range(0, 4).Select(i => new short[4]).ToArray();
+    // Orbs 196..199 and 200..209, by the first pick and the second. Placeholder: orbs 196 and 197,
+    // in either order, make orb 200.
+    public short[][] gousei_orb_tblB = Enumerable.Range(0, 4).Select(i => Enumerable.Range(0, 4).Select(j => (short)(i + j == 1 ? 200 : 0)).ToArray()).ToArray();
     public short[][] gousei_orb_tblA = Enumerable.Range(0, 10).Select(i => new short[10]).ToArray();
 
     // Equipment slots by mode: 0 weapon (330), 1 accessory 1 (338), 2 armour (334), 3 accessory

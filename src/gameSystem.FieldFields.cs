@@ -37,8 +37,37 @@ public partial class gameSystem
     public int kakin_ans_flg;
     public int kakin_cancel_flg;
     public static int ITM_KAKIN_PHA_PT_REV;
-    // The 25 lines of kakin_item_list: price, -, item, count, owned-count bound.
-    public short[][] kakin_item_para = Enumerable.Range(0, 25).Select(i => new short[5]).ToArray();
+    // The 25 lines of kakin_item_list: price in points, icon pattern (item_icon_ptn_get's), item,
+    // count, owned-count bound (bought only while fewer are owned). The items and counts are the
+    // ones the lines name; placeholder prices, and bounds that keep a purchase within 99.
+    public short[][] kakin_item_para = new short[][]
+    {
+        new short[] { 100, 212, 33, 10, 90 },
+        new short[] { 100, 212, 43, 15, 85 },
+        new short[] { 100, 212, 44, 15, 85 },
+        new short[] { 100, 192, 257, 1, 1 },
+        new short[] { 100, 192, 258, 1, 1 },
+        new short[] { 100, 192, 207, 1, 1 },
+        new short[] { 100, 192, 259, 1, 1 },
+        new short[] { 100, 192, 260, 1, 1 },
+        new short[] { 100, 192, 261, 1, 1 },
+        new short[] { 100, 192, 262, 1, 1 },
+        new short[] { 100, 192, 263, 1, 1 },
+        new short[] { 100, 192, 264, 1, 1 },
+        new short[] { 100, 212, 4, 15, 85 },
+        new short[] { 100, 212, 9, 15, 85 },
+        new short[] { 100, 212, 12, 15, 85 },
+        new short[] { 100, 212, 13, 15, 85 },
+        new short[] { 100, 212, 14, 15, 85 },
+        new short[] { 100, 212, 19, 15, 85 },
+        new short[] { 100, 212, 35, 5, 95 },
+        new short[] { 100, 212, 36, 10, 90 },
+        new short[] { 100, 212, 38, 10, 90 },
+        new short[] { 100, 212, 37, 10, 90 },
+        new short[] { 100, 212, 39, 10, 90 },
+        new short[] { 100, 212, 40, 10, 90 },
+        new short[] { 100, 212, 41, 10, 90 },
+    };
 
     // Web view and news banner.
     public bool network_act;
@@ -127,9 +156,10 @@ public partial class gameSystem
     public short[][] world_point_tbl = Enumerable.Range(0, 49).Select(i => new short[3]).ToArray();
     public short[] setumei_ico_x = new short[3];
 
-    // Script events: the cancel list closes with one skipped entry. Arena fees by rank.
+    // Script events: the cancel list closes with one skipped entry. Arena fees by rank; rank 0,
+    // the one open from the start, takes a placeholder 100G.
     public short[] flg_eve_sys_set_cancel_tbl = new short[1];
-    public int[] tougijyou_sankahi_list = new int[4];
+    public int[] tougijyou_sankahi_list = new int[] { 100, 0, 0, 0 };
 
     // Text tables; the static constructor fills them.
     public static string[] ask_str;

@@ -315,7 +315,7 @@ public class BattleAndMenuTests
 	{
 		var (gs, app) = Make();
 		Call(gs, "sint_set", app, app.kakin_hensu, 0, 0);
-		gs.kakin_item_para[0] = new short[] { 100, 0, 5, 1, 99 };  // price 100, item 5, one
+		// The first line: ten of item 33 for 100 points.
 		app.have_item_list[0] = 0;
 		app.have_item_list_max = 1;
 		app.selSys = 1;
@@ -330,6 +330,6 @@ public class BattleAndMenuTests
 		Assert.Equal(3, app.selItm);
 		app.selAsk = 0;
 		Call(gs, "kakin_chk_ctrl", app);
-		Assert.Equal((1, 50), ((int)app.scr_flg[560 + 5], CallI(gs, "sint_get", app, app.kakin_hensu, 0)));
+		Assert.Equal((10, 50), ((int)app.scr_flg[560 + 33], CallI(gs, "sint_get", app, app.kakin_hensu, 0)));
 	}
 }
