@@ -304,6 +304,7 @@ public partial class gameSystem {
                         app.gamMod = 2;
                     }
                 }
+                txt_spd_chg(app);
                 app.gage_disp_flg = 1;
                 break;
             case 1:

@@ -667,7 +667,9 @@ public partial class gameSystem  {
                 {
                     // uin_cnt is filled elsewhere with two entries per choice, so the number of
                     // choices is uin_cnt / 2. The prompt is handled only in frames where that
-                    // count is positive, and it is reset at the end of each frame.
+                    // count is positive, and it is reset at the end of each frame. The page types
+                    // at the message speed until its first choice is drawn, which registers it.
+                    app.scr_msg_put_cnt = System.Math.Min(app.scr_msg_put_cnt + app.scr_msg_cnt_add, app.scr_msg_cnt_max);
                     if (app.uin_cnt > 0)
                     {
                         decided = false;
