@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Globals;
 using UnityEngine;
 using Xunit;
@@ -46,5 +48,120 @@ public class StartTests
 			Frames(prefab, started, 10, KeyCode.P);
 		}
 		Assert.Equal(13, app.gamPha);
+	}
+
+	// Frames holding the key in every one of them, as an arrow key is held down, then one without:
+	// a key pressed as another is let go would walk diagonally.
+	private static void Hold(GameObject prefab, HashSet<MonoBehaviour> started, int count, KeyCode key)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			Player.Frame(prefab, started, new[] { key });
+		}
+		Frames(prefab, started, 1);
+	}
+
+	// The pad's confirm button: K goes down, P comes up.
+	private static void Confirm(GameObject prefab, HashSet<MonoBehaviour> started)
+	{
+		Frames(prefab, started, 1, KeyCode.K);
+		Frames(prefab, started, 5, KeyCode.P);
+	}
+
+	// Whether the last frame queued texture tno as a size x size square at (x, y).
+	private static bool Drawn(int tno, float x, float y, float size)
+	{
+		for (int i = 0; i < gameSystem.req_tno.Length; i++)
+		{
+			Vector3[] v = gameSystem.req_vert[i];
+			if (gameSystem.req_tno[i] == tno && v[0].x == x && v[0].y == y && v[2].x == x + size && v[2].y == y + size)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	// The objects another start left in the scene would update along with this one's.
+	private static void ClearScene()
+	{
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+		{
+			UnityEngine.Object.Destroy(t.gameObject);
+		}
+	}
+
+	[Fact]
+	public void ANewGameWalksTheStartMapMeetsWallsTalksWarpsAndShowsTheMiniMap()
+	{
+		ClearScene();
+		if (Directory.Exists(Application.persistentDataPath))
+		{
+			Directory.Delete(Application.persistentDataPath, true);
+		}
+		GameObject prefab = Player.BuildScene();
+		HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
+		try
+		{
+			Player.StartNew(prefab, started);
+			gameSystem.GameLib app = GlobalState.game_system.gameLibWork;
+			// The intro takes a tap once three seconds have passed; then New Game on the title.
+			Frames(prefab, started, 60);
+			for (int i = 0; i < 10; i++)
+			{
+				Thread.Sleep(340);
+				Frames(prefab, started, 1);
+			}
+			Player.Frame(prefab, started, new KeyCode[0], new Vector2(480f, 320f));
+			Frames(prefab, started, 20);
+			Confirm(prefab, started);
+			Confirm(prefab, started);
+			Frames(prefab, started, 20);
+
+			// The start map (field 12): the hero as one 40 x 40 cell at step 3,3, and, while he
+			// stands, the mini map's picture in its window at the top left.
+			Assert.Equal(48, app.mapNum);
+			Array.Fill(gameSystem.req_tno, -1);
+			Frames(prefab, started, 1);
+			Assert.True(Drawn(GlobalState.game_system.all_img[0], 120, 120, 40));
+			Assert.True(Drawn(GlobalState.game_system.all_img[42], 4, 52, 96));
+
+			// Up: the wall border stops him one step below the top.
+			Hold(prefab, started, 10, KeyCode.UpArrow);
+			Assert.Equal(40, app.gchr_y[0]);
+
+			// Back down and one step right, facing the person: his page asks, Down picks No, and
+			// its answer closes; then the hero walks again.
+			Hold(prefab, started, 4, KeyCode.DownArrow);
+			Hold(prefab, started, 2, KeyCode.RightArrow);
+			Frames(prefab, started, 5);
+			Confirm(prefab, started);
+			Assert.Equal(1, app.scr_hensu[3]);
+			Frames(prefab, started, 30);
+			Assert.Equal(4, app.uin_cnt);
+			Hold(prefab, started, 1, KeyCode.DownArrow);
+			Frames(prefab, started, 5);
+			Confirm(prefab, started);
+			Assert.Equal(1, app.scr_hensu[4]);
+			Confirm(prefab, started);
+			Assert.Equal(0, app.scr_hensu[3]);
+			Assert.Equal(0, app.scr_flg[36]);
+			Hold(prefab, started, 2, KeyCode.LeftArrow);
+			Assert.Equal(120, app.gchr_x[0]);
+
+			// Five steps down is the warp to field 13; two steps left there, its warp back.
+			Hold(prefab, started, 10, KeyCode.DownArrow);
+			Frames(prefab, started, 10);
+			Assert.Equal(52, app.mapNum);
+			Hold(prefab, started, 4, KeyCode.LeftArrow);
+			Frames(prefab, started, 10);
+			Assert.Equal(48, app.mapNum);
+			Assert.Equal(200, app.gchr_x[0]);
+			Assert.Equal(320, app.gchr_y[0]);
+		}
+		finally
+		{
+			ClearScene();
+		}
 	}
 }
