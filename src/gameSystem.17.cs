@@ -304,6 +304,7 @@ public partial class gameSystem {
                         app.gamMod = 2;
                     }
                 }
+                // The message speed follows the saved option, as leaving the option screen sets it.
                 txt_spd_chg(app);
                 app.gage_disp_flg = 1;
                 break;
