@@ -92,6 +92,24 @@ public class StartTests
 		}
 	}
 
+	// A first start: the intro takes a tap once three seconds have passed; then New Game on the title.
+	private static gameSystem.GameLib NewGame(GameObject prefab, HashSet<MonoBehaviour> started)
+	{
+		Player.StartNew(prefab, started);
+		Frames(prefab, started, 60);
+		for (int i = 0; i < 10; i++)
+		{
+			Thread.Sleep(340);
+			Frames(prefab, started, 1);
+		}
+		Player.Frame(prefab, started, new KeyCode[0], new Vector2(480f, 320f));
+		Frames(prefab, started, 20);
+		Confirm(prefab, started);
+		Confirm(prefab, started);
+		Frames(prefab, started, 20);
+		return GlobalState.game_system.gameLibWork;
+	}
+
 	[Fact]
 	public void ANewGameWalksTheStartMapMeetsWallsTalksWarpsAndShowsTheMiniMap()
 	{
@@ -104,20 +122,7 @@ public class StartTests
 		HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 		try
 		{
-			Player.StartNew(prefab, started);
-			gameSystem.GameLib app = GlobalState.game_system.gameLibWork;
-			// The intro takes a tap once three seconds have passed; then New Game on the title.
-			Frames(prefab, started, 60);
-			for (int i = 0; i < 10; i++)
-			{
-				Thread.Sleep(340);
-				Frames(prefab, started, 1);
-			}
-			Player.Frame(prefab, started, new KeyCode[0], new Vector2(480f, 320f));
-			Frames(prefab, started, 20);
-			Confirm(prefab, started);
-			Confirm(prefab, started);
-			Frames(prefab, started, 20);
+			gameSystem.GameLib app = NewGame(prefab, started);
 
 			// The start map (field 12): the hero as one 40 x 40 cell at step 3,3, and, while he
 			// stands, the mini map's picture in its window at the top left.
@@ -159,6 +164,52 @@ public class StartTests
 			Assert.Equal(48, app.mapNum);
 			Assert.Equal(200, app.gchr_x[0]);
 			Assert.Equal(320, app.gchr_y[0]);
+		}
+		finally
+		{
+			ClearScene();
+		}
+	}
+
+	[Fact]
+	public void TheStartMapsPersonsRunTheirEventsGiftAndShopThroughTheScript()
+	{
+		ClearScene();
+		if (Directory.Exists(Application.persistentDataPath))
+		{
+			Directory.Delete(Application.persistentDataPath, true);
+		}
+		GameObject prefab = Player.BuildScene();
+		HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
+		try
+		{
+			gameSystem.GameLib app = NewGame(prefab, started);
+			// Down, right and down to step 7,10, above the gift person, and face him.
+			Hold(prefab, started, 2, KeyCode.DownArrow);
+			Hold(prefab, started, 8, KeyCode.RightArrow);
+			Hold(prefab, started, 12, KeyCode.DownArrow);
+			Hold(prefab, started, 2, KeyCode.DownArrow);
+			Frames(prefab, started, 5);
+			Confirm(prefab, started);
+			Frames(prefab, started, 30);
+			// Three healing items, weapon 53, orb 196 and 5000G (gold's low word at 242).
+			Assert.Equal((6, 3, 1, 1), (app.scr_hensu[3], (int)app.scr_flg[560 + 1], (int)app.scr_flg[560 + 53], (int)app.scr_flg[560 + 196]));
+			Assert.Equal((5000, 0), (app.scr_hensu[242], app.scr_hensu[243]));
+			Confirm(prefab, started);
+			Assert.Equal(0, app.scr_hensu[3]);
+
+			// Two steps right, the shop: its first answer opens shop 1's item list (the talk
+			// block's EC tag) once its page is closed.
+			Hold(prefab, started, 8, KeyCode.RightArrow);
+			Hold(prefab, started, 2, KeyCode.DownArrow);
+			Frames(prefab, started, 5);
+			Confirm(prefab, started);
+			Frames(prefab, started, 40);
+			Confirm(prefab, started);
+			Frames(prefab, started, 10);
+			Confirm(prefab, started);
+			Frames(prefab, started, 10);
+			Assert.Equal((1, 1, 20), ((int)app.scr_hensu[537], (int)app.shop_item_list[0], app.shop_price_list[0]));
 		}
 		finally
 		{
