@@ -4448,6 +4448,7 @@ public partial class gameSystem
                 }
                 app.btl_auto_flg = false;
                 app.btl_end_flg = true;
+                app.btl_pha = KEY_DIR_14;
                 app.other_flg = 0;
                 for (idx = 0; idx < btl_ply_max; idx++)
                 {

@@ -70,11 +70,13 @@ public partial class gameSystem
     public short[][] wep_use_skill_tbl = Enumerable.Range(0, 92).Select(i => new short[1]).ToArray();
 
     // Monsters: 172 names; monster_skill_tbl rows by monster data column 18 less one (and 28, 30).
-    public short[][] monster_dat_tbl2 = Enumerable.Range(0, 172).Select(i => new short[5]).ToArray();
+    // Monster 30 (picture 0, size 1, level 1, drop item 1, habitat unknown) is the one the start
+    // map meets; its stats are in set_041. Placeholder values.
+    public short[][] monster_dat_tbl2 = Enumerable.Range(0, 172).Select(i => i == 30 ? new short[] { 0, 1, 1, 1, -1 } : new short[5]).ToArray();
     public short[][] monster_skill_tbl = Enumerable.Range(0, 172).Select(i => new short[5]).ToArray();
     // Groups 0..59 are rolled from an 8-wide row; groups 60..124 list their monsters, closed by
-    // one skipped entry.
-    public short[][] monster_group_tbl = Enumerable.Range(0, 125).Select(i => new short[i < 60 ? 8 : 1]).ToArray();
+    // one skipped entry. Group 1: one monster 30, no limited monster.
+    public short[][] monster_group_tbl = Enumerable.Range(0, 125).Select(i => i == 1 ? new short[] { 30, 30, 30, 30, 1, 1, -1, -1 } : new short[i < 60 ? 8 : 1]).ToArray();
     // Monster images: mon 0..19 and bos 20..29, width and height each.
     public short[] monster_image_size = new short[60];
     // Lists that close with one row the search skips.
@@ -82,9 +84,11 @@ public partial class gameSystem
     public short[][] fast_msg_tbl_idx_tbl = new short[][] { new short[3] };
     public short[] btl_bgm_bos_tbl = new short[1];
     public short[] hosei_tbl = new short[2];
-    // Think row: target row, then 6-wide entries (condition, value, action, cure-only, -, limit).
-    public short[][] btl_mon_thk_tbl = new short[][] { new short[7] };
-    public short[][] btl_mon_act_tbl = new short[][] { new short[2] };
+    // Think row: target row, then 6-wide entries (condition, value, action, cure-only, -, limit),
+    // closed by a -1 condition. Row 0: always (condition 0) action row 0.
+    public short[][] btl_mon_thk_tbl = new short[][] { new short[] { 0, 0, 0, 0, 0, 0, 0, -1 } };
+    // Action row: (chance, action) pairs; row 0 attacks (action 0) every time.
+    public short[][] btl_mon_act_tbl = new short[][] { new short[] { 100, 0 } };
     // (chance, target) pairs; each list must end with a pair whose chance is 100.
     public sbyte[][] btl_mon_tag_thk_tbl = new sbyte[][] { new sbyte[] { 100, 0 } };
     public short[] btl_btbg_tbl = new short[30];

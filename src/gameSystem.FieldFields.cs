@@ -105,8 +105,9 @@ public partial class gameSystem
     public short[][] KyukaTbl = Enumerable.Range(0, 9).Select(i => new short[] { -1, -1 }).ToArray();
     // Patterns 654..718 of the png map picture (every entry is loaded).
     public short[] map_ex_ptn = new short[65 * 4];
-    // Enemy areas 0..48, then KEY_DIR_SHARP + 0 and + 1 on the world map.
-    public short[][] map_monster_group_tbl = Enumerable.Range(0, 51).Select(i => new short[2]).ToArray();
+    // Enemy areas 0..48, then KEY_DIR_SHARP + 0 and + 1 on the world map; the last entry of a row
+    // is never drawn. Area 1 (the start map's) meets group 1; placeholder values.
+    public short[][] map_monster_group_tbl = Enumerable.Range(0, 51).Select(i => i == 1 ? new short[] { 1, -1 } : new short[2]).ToArray();
     public short[] map_monster_lv_tbl = new short[51];
     public sbyte[] takara_tbl = new sbyte[51];
     // Treasure map spots, closed by one row the scan skips.
