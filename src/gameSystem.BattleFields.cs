@@ -74,11 +74,13 @@ public partial class gameSystem
     public short[][] wep_use_skill_tbl = Enumerable.Range(0, 92).Select(i => i < 3 ? new short[] { 1, 0 } : new short[1]).ToArray();
 
     // Monsters: 172 names; monster_skill_tbl rows by monster data column 18 less one (and 28, 30).
-    public short[][] monster_dat_tbl2 = Enumerable.Range(0, 172).Select(i => new short[5]).ToArray();
+    // Monster 30 (picture 0, size 1, level 1, drop item 1, habitat unknown) is the one the start
+    // map meets; its stats are in set_041. Placeholder values.
+    public short[][] monster_dat_tbl2 = Enumerable.Range(0, 172).Select(i => i == 30 ? new short[] { 0, 1, 1, 1, -1 } : new short[5]).ToArray();
     public short[][] monster_skill_tbl = Enumerable.Range(0, 172).Select(i => new short[5]).ToArray();
     // Groups 0..59 are rolled from an 8-wide row; groups 60..124 list their monsters, closed by
-    // one skipped entry.
-    public short[][] monster_group_tbl = Enumerable.Range(0, 125).Select(i => new short[i < 60 ? 8 : 1]).ToArray();
+    // one skipped entry. Group 1: one monster 30, no limited monster.
+    public short[][] monster_group_tbl = Enumerable.Range(0, 125).Select(i => i == 1 ? new short[] { 30, 30, 30, 30, 1, 1, -1, -1 } : new short[i < 60 ? 8 : 1]).ToArray();
     // Monster images: mon 0..19 and bos 20..29, width and height each.
     public short[] monster_image_size = new short[60];
     // Lists that close with one row the search skips.
@@ -86,9 +88,11 @@ public partial class gameSystem
     public short[][] fast_msg_tbl_idx_tbl = new short[][] { new short[3] };
     public short[] btl_bgm_bos_tbl = new short[1];
     public short[] hosei_tbl = new short[2];
-    // Think row: target row, then 6-wide entries (condition, value, action, cure-only, -, limit).
-    public short[][] btl_mon_thk_tbl = new short[][] { new short[7] };
-    public short[][] btl_mon_act_tbl = new short[][] { new short[2] };
+    // Think row: target row, then 6-wide entries (condition, value, action, cure-only, -, limit),
+    // closed by a -1 condition. Row 0: always (condition 0) action row 0.
+    public short[][] btl_mon_thk_tbl = new short[][] { new short[] { 0, 0, 0, 0, 0, 0, 0, -1 } };
+    // Action row: (chance, action) pairs; row 0 attacks (action 0) every time.
+    public short[][] btl_mon_act_tbl = new short[][] { new short[] { 100, 0 } };
     // (chance, target) pairs; each list must end with a pair whose chance is 100.
     public sbyte[][] btl_mon_tag_thk_tbl = new sbyte[][] { new sbyte[] { 100, 0 } };
     public short[] btl_btbg_tbl = new short[30];
@@ -110,9 +114,9 @@ public partial class gameSystem
     public short[] item_base_tbl = new short[] { 0, KEY_DIR_ANA_ALL3, 144, 196, 265 };
     public short[] item_col_tbl = new short[5];
     // Flags (kind bits 1 weapon, 4 armour, 2 and 8 accessories; 16 usable from the menu), member,
-    // effect type, members who may wear it (bit per member). Items 0 and 1 heal HP (types 1 and 2); weapons 52..54 are the
-    // hero's.
-    public sbyte[][] item_dat_tbl = Enumerable.Range(0, 300).Select(i => i <= 1 ? new sbyte[] { 16, 0, (sbyte)(i + 1), 0 } : i >= 52 && i <= 54 ? new sbyte[] { 1, 0, 0, 1 } : new sbyte[4]).ToArray();
+    // effect type, members who may wear it (bit per member); flag 128 offers an item in battle. Items 0
+    // and 1 heal HP (types 1 and 2), from the menu and in battle; weapons 52..54 are the hero's.
+    public sbyte[][] item_dat_tbl = Enumerable.Range(0, 300).Select(i => i <= 1 ? new sbyte[] { 16 | -128, 0, (sbyte)(i + 1), 0 } : i >= 52 && i <= 54 ? new sbyte[] { 1, 0, 0, 1 } : new sbyte[4]).ToArray();
     // Battle use: column 1 flags (1 heals HP), column 2 amount, column 3 skill.
     public int[][] item_effect_no_tbl = Enumerable.Range(0, 300).Select(i => i <= 1 ? new int[] { 0, 1, 0, 0 } : new int[4]).ToArray();
     // Shop n sells the items whose item_shop_tbl bit 1 << n is set, as scr_hensu[244] picks
