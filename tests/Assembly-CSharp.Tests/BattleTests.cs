@@ -16,6 +16,7 @@ public class BattleTests
 	// A new game, through the intro and the title, to the field; the hero at 30 HP.
 	public BattleTests()
 	{
+		StartTests.ClearScene();
 		if (Directory.Exists(Application.persistentDataPath))
 		{
 			Directory.Delete(Application.persistentDataPath, true);

@@ -84,7 +84,7 @@ public class StartTests
 	}
 
 	// The objects another start left in the scene would update along with this one's.
-	private static void ClearScene()
+	internal static void ClearScene()
 	{
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 		{
