@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using Globals;
 using UnityEngine;
 using Xunit;
@@ -16,12 +15,7 @@ public class BattleTests
 	// A new game, through the intro and the title, to the field; the hero at 30 HP.
 	public BattleTests()
 	{
-		StartTests.ClearScene();
-		if (Directory.Exists(Application.persistentDataPath))
-		{
-			Directory.Delete(Application.persistentDataPath, true);
-		}
-		prefab = Player.BuildScene();
+		prefab = StartTests.NewScene();
 		Player.StartNew(prefab, started);
 		Frames(100);
 		Player.Frame(prefab, started, new KeyCode[0], new Vector2(480f, 320f));

@@ -21,11 +21,7 @@ public class StartTests
 	[Fact]
 	public void AFirstStartShowsTheIntroThenTheTitleAndANewGameReachesTheField()
 	{
-		if (Directory.Exists(Application.persistentDataPath))
-		{
-			Directory.Delete(Application.persistentDataPath, true);
-		}
-		GameObject prefab = Player.BuildScene();
+		GameObject prefab = NewScene();
 		HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 		Player.StartNew(prefab, started);
 		gameSystem.GameLib app = GlobalState.game_system.gameLibWork;
@@ -92,6 +88,17 @@ public class StartTests
 		}
 	}
 
+	// A first start's scene: no other scene left, no save.
+	internal static GameObject NewScene()
+	{
+		ClearScene();
+		if (Directory.Exists(Application.persistentDataPath))
+		{
+			Directory.Delete(Application.persistentDataPath, true);
+		}
+		return Player.BuildScene();
+	}
+
 	// A first start: the intro takes a tap once three seconds have passed; then New Game on the title.
 	private static gameSystem.GameLib NewGame(GameObject prefab, HashSet<MonoBehaviour> started)
 	{
@@ -113,12 +120,7 @@ public class StartTests
 	[Fact]
 	public void ANewGameWalksTheStartMapMeetsWallsTalksWarpsAndShowsTheMiniMap()
 	{
-		ClearScene();
-		if (Directory.Exists(Application.persistentDataPath))
-		{
-			Directory.Delete(Application.persistentDataPath, true);
-		}
-		GameObject prefab = Player.BuildScene();
+		GameObject prefab = NewScene();
 		HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 		try
 		{
@@ -174,12 +176,7 @@ public class StartTests
 	[Fact]
 	public void TheStartMapsPersonsRunTheirEventsGiftAndShopThroughTheScript()
 	{
-		ClearScene();
-		if (Directory.Exists(Application.persistentDataPath))
-		{
-			Directory.Delete(Application.persistentDataPath, true);
-		}
-		GameObject prefab = Player.BuildScene();
+		GameObject prefab = NewScene();
 		HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 		try
 		{
@@ -220,12 +217,7 @@ public class StartTests
 	[Fact]
 	public void AResumeOnTheTitleReloadsTheMapImagesAndTheMusicComesBack()
 	{
-		ClearScene();
-		if (Directory.Exists(Application.persistentDataPath))
-		{
-			Directory.Delete(Application.persistentDataPath, true);
-		}
-		GameObject prefab = Player.BuildScene();
+		GameObject prefab = NewScene();
 		HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 		Player.StartNew(prefab, started);
 		Frames(prefab, started, 100);
