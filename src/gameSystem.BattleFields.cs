@@ -115,14 +115,16 @@ public partial class gameSystem
     public short[] item_col_tbl = new short[5];
     // Flags (kind bits 1 weapon, 4 armour, 2 and 8 accessories; 16 usable from the menu), member,
     // effect type, members who may wear it (bit per member); flag 128 offers an item in battle. Items 0
-    // and 1 heal HP (types 1 and 2), from the menu and in battle; weapons 52..54 are the hero's.
-    public sbyte[][] item_dat_tbl = Enumerable.Range(0, 300).Select(i => i <= 1 ? new sbyte[] { 16 | -128, 0, (sbyte)(i + 1), 0 } : i >= 52 && i <= 54 ? new sbyte[] { 1, 0, 0, 1 } : new sbyte[4]).ToArray();
+    // and 1 heal HP (types 1 and 2), from the menu and in battle; weapons 52..54 are the hero's, and
+    // orbs 196, 197 and 200 fit his weapon's orb slot.
+    public sbyte[][] item_dat_tbl = Enumerable.Range(0, 300).Select(i => i <= 1 ? new sbyte[] { 16 | -128, 0, (sbyte)(i + 1), 0 } : i >= 52 && i <= 54 ? new sbyte[] { 1, 0, 0, 1 } : i == 196 || i == 197 || i == 200 ? new sbyte[] { 2, 0, 0, 1 } : new sbyte[4]).ToArray();
     // Battle use: column 1 flags (1 heals HP), column 2 amount, column 3 skill.
     public int[][] item_effect_no_tbl = Enumerable.Range(0, 300).Select(i => i <= 1 ? new int[] { 0, 1, 0, 0 } : new int[4]).ToArray();
     // Shop n sells the items whose item_shop_tbl bit 1 << n is set, as scr_hensu[244] picks
     // items (0) or equipment (1); a sale pays half the price. Placeholder: shop 1 sells item 1
-    // for 20G and weapons 53 and 54 for 100G and 300G.
-    public int[] item_price_tbl = Enumerable.Range(0, 300).Select(i => i == 1 ? 20 : i == 53 ? 100 : i == 54 ? 300 : 0).ToArray();
+    // for 20G and weapons 53 and 54 for 100G and 300G; the other items have no price (-1) and
+    // are not bought back.
+    public int[] item_price_tbl = Enumerable.Range(0, 300).Select(i => i == 1 ? 20 : i == 53 ? 100 : i == 54 ? 300 : -1).ToArray();
     public int[] item_shop_tbl = Enumerable.Range(0, 265).Select(i => i == 1 || i == 53 || i == 54 ? 1 << 1 : 0).ToArray();
     // 49 (price, item) pairs.
     public short[] item_guild_shop_tbl = new short[98];
@@ -131,10 +133,10 @@ public partial class gameSystem
     public short[] item_heal_mp_add_tbl = new short[5];
     public short[][] item_heal_hmp_add_tbl = new short[][] { new short[4], new short[4] };
     public short[] item_skill_gage_add_tbl = new short[5];
-    // Orbs 196..199 and 200..209, by the first pick and the second. Placeholder: orbs 196 and 197,
-    // in either order, make orb 200.
-    public short[][] gousei_orb_tblB = Enumerable.Range(0, 4).Select(i => Enumerable.Range(0, 4).Select(j => (short)(i + j == 1 ? 200 : 0)).ToArray()).ToArray();
-    public short[][] gousei_orb_tblA = Enumerable.Range(0, 10).Select(i => new short[10]).ToArray();
+    // Orbs 196..199 and 200..209, by the first pick and the second; -1: no product. Placeholder:
+    // orbs 196 and 197, in either order, make orb 200.
+    public short[][] gousei_orb_tblB = Enumerable.Range(0, 4).Select(i => Enumerable.Range(0, 4).Select(j => (short)(i + j == 1 ? 200 : -1)).ToArray()).ToArray();
+    public short[][] gousei_orb_tblA = Enumerable.Range(0, 10).Select(i => Enumerable.Repeat((short)-1, 10).ToArray()).ToArray();
 
     // Equipment slots by mode: 0 weapon (330), 1 accessory 1 (338), 2 armour (334), 3 accessory
     // 2 (533), the order of con's table; item_soubi cascades 1 after 0 and 3 after 2, and checks
