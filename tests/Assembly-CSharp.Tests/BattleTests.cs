@@ -109,4 +109,59 @@ public class BattleTests
 		Assert.Equal(new short[] { 30, -1 }, new[] { app.btl_emy_no[0], app.mon_grp_tbl[1] });
 		Assert.Equal(40, app.btl_chr_hp[1]);
 	}
+
+	[Theory]
+	[InlineData(30, 1)]
+	[InlineData(1, 0)]
+	public void AnArenaBattleWonMarksItsRuleClearedAndALostOneDoesNot(int hp, int cleared)
+	{
+		app.scr_hensu[278] = (short)hp;
+		app.scr_hensu[242] = 100;     // rank 1's fee
+		// Down, right and down to step 5,10, right along row 10 to 15,10, above the arena's person,
+		// and face him; talk.
+		StartTests.Hold(prefab, started, 2, KeyCode.DownArrow);
+		StartTests.Hold(prefab, started, 4, KeyCode.RightArrow);
+		StartTests.Hold(prefab, started, 12, KeyCode.DownArrow);
+		StartTests.Hold(prefab, started, 20, KeyCode.RightArrow);
+		StartTests.Hold(prefab, started, 2, KeyCode.DownArrow);
+		Frames(5);
+		Confirm();
+		Frames(30);
+		// Rank 1, its first rule, then yes (left) to the fee: its battle against group 1.
+		Confirm();
+		Frames(10);
+		Confirm();
+		Frames(10);
+		Player.Frame(prefab, started, new[] { KeyCode.A });
+		Player.Frame(prefab, started, new[] { KeyCode.Q });
+		Confirm();
+		Frames(30);
+		Assert.Equal((34, 0), (app.gamPha, app.scr_hensu[242]));
+		for (int i = 0; i < 100 && app.gamPha != 13; i++)
+		{
+			Confirm();
+			Frames(4);
+		}
+		Frames(10);
+		// The script goes on after the battle: rank 0 * 3 + rule 0, and the arena's flag is cleared.
+		Assert.Equal((cleared, 0, 0), ((int)app.scr_flg[gameSystem.KEY_ALL_WORK_IDX], (int)app.scr_flg[87], (int)app.scr_hensu[3]));
+	}
+
+	[Fact]
+	public void ATapInsideTheEscapeButtonRunsAway()
+	{
+		// An encounter; the button is 72 x 120 at (642, 66) of the 720 x 480 layout, which the
+		// 960 x 640 screen shows 4/3 as large, its y from the bottom: its middle is (904, 472).
+		app.scr_hensu[278] = 999;
+		app.scr_hensu[519] = gs.map_monster_group_tbl[1][0];
+		app.gamPha = gameSystem.KEY_DIR_19;
+		Frames(60);
+		for (int i = 0; i < 40 && app.gamPha != 13; i++)
+		{
+			Player.Frame(prefab, started, new KeyCode[0], new Vector2(904f, 472f));
+			Frames(60);
+		}
+		Assert.Equal(13, app.gamPha);
+		Assert.Equal(0, app.scr_hensu[273]);
+	}
 }

@@ -147,8 +147,9 @@ public class EventTests : IDisposable
 		{
 			if (sell)
 			{
+				app.scr_flg[560 + 196] = 1;               // an orb, which has no price
 				Call("shop_menu_make", app, 2, 1);
-				Assert.Equal(10, app.shop_price_list[0]);
+				Assert.Equal((1, 10), (app.mnuMax, app.shop_price_list[0]));
 			}
 			Screen(gameSystem._KEY_DIR_SELECT);      // to the amount
 			Screen(0, 64);                            // one more
@@ -187,16 +188,19 @@ public class EventTests : IDisposable
 	public void OrbSynthesisTurnsTwoOrbsIntoTheResultForItsPrice()
 	{
 		Call("sint_set", app, app.scr_hensu, 242, 5000);
-		app.scr_flg[560 + 196] = app.scr_flg[560 + 197] = 1;
+		app.scr_flg[560 + 196] = 2;
+		app.scr_flg[560 + 197] = 1;
 		Message("\\G(g=8)\\E");
 		Screen();
 		Assert.Equal(new short[] { 196, 197 }, app.have_item_list.Take(app.have_item_list_max));
 		Screen(gameSystem._KEY_DIR_SELECT);           // first orb
+		Screen(gameSystem._KEY_DIR_SELECT);           // the same orb again: no product, not taken
+		Assert.Equal((-1, 0), ((int)app.gousei_kekka_item, (int)app.selGrp));
 		Screen(0, 64);                                // to the second
 		Assert.Equal(200, app.gousei_kekka_item);
 		Screen(gameSystem._KEY_DIR_SELECT);
 		Screen(128);                                  // yes
 		Screen(gameSystem._KEY_DIR_SELECT);
-		Assert.Equal((1, 0, 0, 2000), ((int)app.scr_flg[560 + 200], (int)app.scr_flg[560 + 196], (int)app.scr_flg[560 + 197], Gold()));
+		Assert.Equal((1, 1, 0, 2000), ((int)app.scr_flg[560 + 200], (int)app.scr_flg[560 + 196], (int)app.scr_flg[560 + 197], Gold()));
 	}
 }

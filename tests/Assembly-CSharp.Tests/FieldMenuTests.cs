@@ -85,6 +85,13 @@ public class FieldMenuTests
 		Assert.Equal(54, app.scr_hensu[330]);
 		Assert.Equal(8 + 10, CallI("chr_full_para_get", app, 0, 0));
 		Assert.Equal(new sbyte[] { 1, 1, 0 }, app.scr_flg.Skip(560 + 52).Take(3));
+		// Past the ask, the slot below the weapon, its orb slot, takes the orb.
+		Give(196, 1);
+		Key(Select);
+		Key(Down);
+		Key(Select);
+		Key(Select);
+		Assert.Equal((196, 0), (app.scr_hensu[338], (int)app.scr_flg[560 + 196]));
 	}
 
 	[Fact]

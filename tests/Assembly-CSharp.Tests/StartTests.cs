@@ -49,7 +49,7 @@ public class StartTests
 
 	// Frames holding the key in every one of them, as an arrow key is held down, then one without:
 	// a key pressed as another is let go would walk diagonally.
-	private static void Hold(GameObject prefab, HashSet<MonoBehaviour> started, int count, KeyCode key)
+	internal static void Hold(GameObject prefab, HashSet<MonoBehaviour> started, int count, KeyCode key)
 	{
 		for (int i = 0; i < count; i++)
 		{
@@ -194,6 +194,12 @@ public class StartTests
 			Assert.Equal((5000, 0), (app.scr_hensu[242], app.scr_hensu[243]));
 			Confirm(prefab, started);
 			Assert.Equal(0, app.scr_hensu[3]);
+			// A second talk only gets a line: the gift is given once.
+			Frames(prefab, started, 5);
+			Confirm(prefab, started);
+			Frames(prefab, started, 30);
+			Assert.Equal((6, 3, 5000), (app.scr_hensu[3], (int)app.scr_flg[560 + 1], app.scr_hensu[242]));
+			Confirm(prefab, started);
 
 			// Two steps right, the shop: its first answer opens shop 1's item list (the talk
 			// block's EC tag) once its page is closed.
