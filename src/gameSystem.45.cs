@@ -399,9 +399,8 @@ public partial class gameSystem
 								 (app.have_item_list[app.selCurPos] >= 200 && app.have_item_list[app.itemIdx] >= 200))
 						{
 							// The same slot can be picked twice only when at least two of that
-							// item are held (scr_flg[560 + item] > 1); a pair with no product (-1)
-							// is not taken.
-							if (app.gousei_kekka_item != -1 && (app.selCurPos != app.itemIdx || app.scr_flg[560 + app.have_item_list[app.selCurPos]] > 1))
+							// item are held (scr_flg[560 + item] > 1).
+							if (app.selCurPos != app.itemIdx || app.scr_flg[560 + app.have_item_list[app.selCurPos]] > 1)
 							{
 								snd_req_sub(app, KEY_DIR_4, 1);
 								app.selGrp = 1;

@@ -133,10 +133,10 @@ public partial class gameSystem
     public short[] item_heal_mp_add_tbl = new short[5];
     public short[][] item_heal_hmp_add_tbl = new short[][] { new short[4], new short[4] };
     public short[] item_skill_gage_add_tbl = new short[5];
-    // Orbs 196..199 and 200..209, by the first pick and the second; -1: no product. Placeholder:
-    // orbs 196 and 197, in either order, make orb 200.
-    public short[][] gousei_orb_tblB = Enumerable.Range(0, 4).Select(i => Enumerable.Range(0, 4).Select(j => (short)(i + j == 1 ? 200 : -1)).ToArray()).ToArray();
-    public short[][] gousei_orb_tblA = Enumerable.Range(0, 10).Select(i => Enumerable.Repeat((short)-1, 10).ToArray()).ToArray();
+    // Orbs 196..199 and 200..209, by the first pick and the second; every pair of one rank has a
+    // product. Placeholder: every pair makes orb 200.
+    public short[][] gousei_orb_tblB = Enumerable.Range(0, 4).Select(i => Enumerable.Repeat((short)200, 4).ToArray()).ToArray();
+    public short[][] gousei_orb_tblA = Enumerable.Range(0, 10).Select(i => Enumerable.Repeat((short)200, 10).ToArray()).ToArray();
 
     // Equipment slots by mode: 0 weapon (330), 1 accessory 1 (338), 2 armour (334), 3 accessory
     // 2 (533), the order of con's table; item_soubi cascades 1 after 0 and 3 after 2, and checks

@@ -188,19 +188,22 @@ public class EventTests : IDisposable
 	public void OrbSynthesisTurnsTwoOrbsIntoTheResultForItsPrice()
 	{
 		Call("sint_set", app, app.scr_hensu, 242, 5000);
-		app.scr_flg[560 + 196] = 2;
+		app.scr_flg[560 + 196] = 1;
 		app.scr_flg[560 + 197] = 1;
+		app.scr_flg[560 + 200] = 1;
 		Message("\\G(g=8)\\E");
 		Screen();
-		Assert.Equal(new short[] { 196, 197 }, app.have_item_list.Take(app.have_item_list_max));
+		Assert.Equal(new short[] { 196, 197, 200 }, app.have_item_list.Take(app.have_item_list_max));
 		Screen(gameSystem._KEY_DIR_SELECT);           // first orb
-		Screen(gameSystem._KEY_DIR_SELECT);           // the same orb again: no product, not taken
+		Screen(0, 8);                                 // down to 200, of the other rank: no product
+		Screen(gameSystem._KEY_DIR_SELECT);           // not taken
 		Assert.Equal((-1, 0), ((int)app.gousei_kekka_item, (int)app.selGrp));
-		Screen(0, 64);                                // to the second
+		Screen(0, 1);
+		Screen(0, 64);                                // up, then right to 197
 		Assert.Equal(200, app.gousei_kekka_item);
 		Screen(gameSystem._KEY_DIR_SELECT);
 		Screen(128);                                  // yes
 		Screen(gameSystem._KEY_DIR_SELECT);
-		Assert.Equal((1, 1, 0, 2000), ((int)app.scr_flg[560 + 200], (int)app.scr_flg[560 + 196], (int)app.scr_flg[560 + 197], Gold()));
+		Assert.Equal((2, 0, 0, 2000), ((int)app.scr_flg[560 + 200], (int)app.scr_flg[560 + 196], (int)app.scr_flg[560 + 197], Gold()));
 	}
 }
