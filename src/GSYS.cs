@@ -475,8 +475,9 @@ public class GSYS : MonoBehaviour
 	{
 		if (this.webViewObject != null)
 		{
-			// Only hides the page. The next request creates a new WebViewObject.
+			// Hides and destroys the page. The next request creates a new WebViewObject.
 			this.webViewObject.SetVisibility(false);
+			UnityEngine.Object.Destroy(this.webViewObject);
 			this.webViewObject = null;
 		}
 	}
