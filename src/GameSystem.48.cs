@@ -349,7 +349,7 @@ public partial class gameSystem
 						{
 							// 1行目
 							if ((app.steal_end_chk[idx - btl_ply_max][0] == false) &&
-								(app.monster_dat_tbl[app.Attack_Target - btl_ply_max][15] != -1))
+								(app.monster_dat_tbl[idx - btl_ply_max][15] != -1))
 							{
 								app.steal_item_no[app.steal_msg_idx]
 								  = app.monster_dat_tbl[idx - btl_ply_max][15];
