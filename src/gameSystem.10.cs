@@ -850,6 +850,11 @@ private void fillRectPolyAng(int x, int y, int z, int wh, int ht, int color, int
 		fillRectRGB(x, y, wh, ht, (color & 0xff & 0xff) |((color >> 8 & 0xff & 0xff) << 8) |((color >> 16 & 0xff & 0xff) << 16)+(unchecked((int) 0x80000000)), 0, 1);
 		return;
 	}
+	if (flg == 0)
+	{
+		fillRectRGB(x, y, wh, ht, (color & 0xff & 0xff) |((color >> 8 & 0xff & 0xff) << 8) |((color >> 16 & 0xff & 0xff) << 16)-16777216, 0, 1);
+		return;
+	}
 	if (flg == 2)
 	{
 		alpha_mode = 1;
