@@ -443,9 +443,9 @@ public partial class gameSystem
 
                             if (key_newidx[j] != -1)
                             {
-                                // key_newidx[j] is used as an index into key_flgp, so it must be
-                                // 0..2 here.
-                                key_flgp[key_newidx[j]] = 1;
+                                // key_flgp is indexed by touch entry, so the ending touch j is
+                                // marked here.
+                                key_flgp[j] = 1;
                             }
 
                             for (k = 0; k < 3; k++)
@@ -454,9 +454,9 @@ public partial class gameSystem
                                 {
                                     if (old_mv_x[key_newidx[k]] != -1)
                                     {
-                                        // The end event reports the last stored position of slot k
-                                        // rather than the current touch position.
-                                        onTouchEventSub(key_newidx[k], old_mv_x[k], old_mv_y[k], 1);
+                                        // The end event reports the last stored position of touch k's
+                                        // slot rather than the current touch position.
+                                        onTouchEventSub(key_newidx[k], old_mv_x[key_newidx[k]], old_mv_y[key_newidx[k]], 1);
                                         key_num--;
                                     }
                                 }
@@ -469,7 +469,7 @@ public partial class gameSystem
                             {
                                 if (old_mv_x[i] != -1)
                                 {
-                                    onTouchEventSub(i, old_mv_x[j], old_mv_y[j], 1);
+                                    onTouchEventSub(i, old_mv_x[i], old_mv_y[i], 1);
                                 }
                             }
                         }
