@@ -104,7 +104,7 @@ public partial class gameSystem {
 		if (s < 1) {
 			s = 1;
 		}
-		for (int pos = 0; y1 < h - s; y1 += s) {
+		for (int pos = 0; y1 <= h - s; y1 += s) {
 			// Each band's colour is interpolated by its pixel offset pos over sy - 1, so the first
 			// band is exactly col.
 			int r_wk = r + (r2 - r) * pos / (sy - 1);
