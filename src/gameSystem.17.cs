@@ -2863,8 +2863,8 @@ public partial class gameSystem {
                 }
                 sint_set(app, app.scr_hensu, 278 + chr * 2, app.btl_chr_sp[i]);
                 app.scr_hensu[286 + chr] = (short)app.btl_chr_hp[i];
-                if (sint_get(app, app.scr_hensu, 278 + chr * 2) > chr_hp_get(app, i, 0)) {
-                    sint_set(app, app.scr_hensu, 278 + chr * 2, chr_hp_get(app, i, 0));
+                if (sint_get(app, app.scr_hensu, 278 + chr * 2) > chr_hp_get(app, chr, 0)) {
+                    sint_set(app, app.scr_hensu, 278 + chr * 2, chr_hp_get(app, chr, 0));
                 }
                 if (app.scr_hensu[286 + chr] > spLimit) {
                     app.scr_hensu[286 + chr] = (short)spLimit;
