@@ -332,12 +332,11 @@ public partial class gameSystem
         k = get_sqrt(app, k);
 
         // The sine is scaled so that 1.0 equals 65535, matching sin90_tbl. Since the divisor is
-        // the distance, the value stays between -65535 and 65535.
-        sin = (int)(((long)y2 - y1) * 65535L / k);
+        // the distance and the magnitude is used, the value stays between 0 and 65535.
+        sin = (int)(Math.Abs((long)y2 - y1) * 65535L / k);
 
-        // The table is searched for the entry nearest to the sine, giving 0..90 degrees. A
-        // negative sine (point 2 below point 1) matches no interval, so i is left at 90 after the
-        // loop; in that case only the quadrant branches below fix the result.
+        // The table is searched for the entry nearest to the sine, giving 0..90 degrees. The
+        // direction above or below is supplied by the quadrant branches below.
         for (i = 0; i < 90; i++)
         {
             if (sin >= sin90_tbl[i] && sin <= sin90_tbl[i + 1])
