@@ -719,8 +719,8 @@ public partial class gameSystem {
             i = 0;
             for (; i < KEY_ALL_WORK_IDX; i++) {
                 if (sys_button_key[i, 0] != -1) {
-                    int xxx = 9999;
-                    int yyy = 9999;
+                    int xxx = 0;
+                    int yyy = 0;
                     if (j < sys_button_key[i, 0]) {
                         xxx = (int)(sys_button_key[i, 0] - j);
                     } else if (j > sys_button_key[i, 0] + sys_button_key[i, 2]) {
