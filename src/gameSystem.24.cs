@@ -1839,10 +1839,10 @@ using UnityEngine;
 				if(app.scr_flg[202]==0) {
 					for(i=0;i<14;i++) {
 						if(japan) {
-							drawStringCenter(deb_setumei_str[i], game_disp_width/2,KEY_DIR_31+i*3);
+							drawStringCenter(deb_setumei_str[i], game_disp_width/2,KEY_DIR_31+i*14);
 						}
 						else {
-							drawStringCenter(e_deb_setumei_str[i], game_disp_width/2,KEY_DIR_31+i*3);
+							drawStringCenter(e_deb_setumei_str[i], game_disp_width/2,KEY_DIR_31+i*14);
 						}
 					}
 				}
