@@ -459,9 +459,9 @@ public partial class gameSystem {
         wk[0] = (long)sdat[idx];
         wk[1] = (long)sdat[idx+1];
         wk[2] = (long)sdat[idx+2];
-        // Stores a 48-bit value in three shorts, low word first; the low word is masked because
-        // the sign extends, and the top word keeps its sign, so the result is signed 48-bit.
-        bd = (wk[0] & 0xffffL) + (wk[1] << 16) + (wk[2] << 32);
+        // Stores a 48-bit value in three shorts, low word first; the low and middle words are masked
+        // because the sign extends, and the top word keeps its sign, so the result is signed 48-bit.
+        bd = (wk[0] & 0xffffL) + ((wk[1] & 0xffffL) << 16) + (wk[2] << 32);
         return bd;
     }
     void slong_set( gameSystem.GameLib app, short[] sdat, int idx, long dat ){
@@ -475,7 +475,7 @@ public partial class gameSystem {
         wk[0] = (long)sdat[idx];
         wk[1] = (long)sdat[idx+1];
         wk[2] = (long)sdat[idx+2];
-        bd = (wk[0] & 0xffffL) + (wk[1] << 16) + (wk[2] << 32);
+        bd = (wk[0] & 0xffffL) + ((wk[1] & 0xffffL) << 16) + (wk[2] << 32);
         // Anything beyond 48 bits is lost when it is written back.
         bd += (long)add;
         sdat[idx]   = (short)(bd &       0xffffL);
