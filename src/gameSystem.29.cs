@@ -76,11 +76,11 @@ public partial class gameSystem
 				}
 			}
 		}
-		// The main scroll view is tested only while scr_flg[KEY_DIR_0] is set. Its left edge comes
-		// from scr_x but its right edge from view_x, while both vertical edges come from scr_y.
+		// The main scroll view is tested only while scr_flg[KEY_DIR_0] is set. Both horizontal
+		// edges come from scr_x, while both vertical edges come from scr_y.
 		if ((((app.scr_flg[KEY_DIR_0] != 0)
 			&& ((x + cx) > ((app.scr_x - ofs) - KEY_DIR_27)))
-			&& (x < ((app.view_x + ofs) + app.scr_put_dot_size_x + KEY_DIR_27))))
+			&& (x < ((app.scr_x + ofs) + app.scr_put_dot_size_x + KEY_DIR_27))))
 		{
 			if ((((y + cy) > ((app.scr_y - ofs) - KEY_DIR_27))
 				&& (y < ((app.scr_y + ofs) + app.scr_put_dot_size_y + KEY_DIR_27)))) 
