@@ -16,10 +16,11 @@ public partial class gameSystem
 		int itemNo = 560;
 
 		// A zero slot in add mode is taken from scr_hensu[538], and that value is cleared so it is
-		// used only once. itemId keeps the value passed in.
+		// used only once. itemId takes that value too.
 		if (flg == 1 && num == 0)
 		{
 			num = app.scr_hensu[538];
+			itemId = num;
 			app.scr_hensu[538] = 0;
 		}
 		// Ids from 265 up are counted from scr_flg[500]; lower ids are counted from scr_flg[560].
