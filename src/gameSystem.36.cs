@@ -270,12 +270,12 @@ public partial class gameSystem {
 	    app.have_item_list_max = 0;
 	    if (mode == 0) {
 	      for (i = 0; i < app.scr_hensu[1289 + mag_chr]; i++) {
-	        // Only negative entries with a type value below 11 are listed; the zoku == 3 clause
-	        // can never pass because the outer test already requires a negative entry.
-	        if (skill_data_tbl[app.scr_hensu[1293 + mag_chr *  94 + i]][2] < 11 &&
-	            app.scr_hensu[1293 + mag_chr *  94 + i] < 0) {
+	        // Only non-negative entries with a type value below 11 are listed; for zoku == 3
+	        // every such entry passes regardless of its attribute bits.
+	        if (app.scr_hensu[1293 + mag_chr *  94 + i] >= 0 &&
+	            skill_data_tbl[app.scr_hensu[1293 + mag_chr *  94 + i]][2] < 11) {
 	          if ((skill_data_tbl[app.scr_hensu[1293 + mag_chr *  94 + i]][1] & (1 << (zoku - 1))) != 0 &&
-	              app.scr_hensu[1293 + mag_chr *  94 + i] < 0
+	              app.scr_hensu[1293 + mag_chr *  94 + i] >= 0
 	              || (zoku == 3 && app.scr_hensu[1293 + mag_chr *  94 + i] >= 0)) {
 	            // The position in the learned list is kept alongside the entry so that a choice
 	            // can be mapped back to its slot.
