@@ -142,7 +142,7 @@ public partial class gameSystem
                     }
                     // The event list is read in 6-wide entries from offset 1. A condition code of
                     // -1 in the next entry ends the list.
-                    len = btl_mon_thk_tbl[app.monster_dat_tbl[loop][KEY_DIR_4]].Length;
+                    len = btl_mon_thk_tbl[app.btl_mst_thk[loop]].Length;
                     if (1 + sub * 6 >= len)
                     {
                         idx = -1;
@@ -1150,7 +1150,7 @@ public partial class gameSystem
                     {
                         // Rear-row skills (field 3 = 10) count back-row or size-4 characters. For
                         // enemy targets, back_cnt is used when it is non-zero.
-                        sub = app.back_cnt;
+                        sub = app.Attack_Target < btl_ply_max ? 0 : app.back_cnt;
                         if (app.Attack_Target < btl_ply_max)
                         {
                             for (idx = 0; idx < btl_ply_max; idx++)
@@ -3752,7 +3752,7 @@ public partial class gameSystem
                     {
                         app.area_check = (sbyte)KEY_DIR_0;
                     }
-                    else if (app.area_check + 6 > KEY_DIR_0)
+                    else if (app.area_check > KEY_DIR_0)
                     {
                         app.area_check = 0;
                     }
