@@ -896,6 +896,10 @@ public partial class gameSystem {
 				int ly = 0;
 				check_dim_key_csr_x += addx;
 				check_dim_key_csr_y += addy;
+				if( check_dim_key_csr_x >= 10 ){
+					check_dim_key_csr_x = 0;
+					lx = 1;
+				}
 				// Rows wrap: below 0 the row jumps to the last row, and past the end it goes to
 				// row 0.
 				while( check_dim_key_csr_y < 0 ){
@@ -920,6 +924,9 @@ public partial class gameSystem {
 					}
 					if( icade_cur_loop_typ == 1 ){
 						if( addy > 0 ){
+							if( addx == 0 && check_dim_key_csr_y == 0 ){
+								check_dim_key_csr_x--;
+							}
 							check_dim_key_csr_y = 0;
 							ly = 1;
 						}else if( addy < 0 ){
