@@ -474,8 +474,8 @@ public partial class gameSystem {
 	}
 	
 	private void have_item_list_add( GameLib app, int item_no ) {
-		// The list holds at most 360 entries. Additions past that are silently dropped.
-		if( app.scr_hensu[1141] < 360 ) {
+		// The list holds at most 147 entries. Additions past that are silently dropped.
+		if( app.scr_hensu[1141] < 147 ) {
 			int item_idx;
 			
 			item_idx = app.scr_hensu[1141];
