@@ -193,9 +193,9 @@ public partial class gameSystem
 						}
 
 						if(icade_not_flip_flg == 0){
-							// The bit position comes from column 11, so that value must stay below
-							// 32 for the int shift to give a distinct bit.
-							long push = 1 << (int)sys_button_key[k, 11];
+							// The bit position comes from column 11; the shift is done on a long
+							// so each value below 64 gives a distinct bit.
+							long push = 1L << (int)sys_button_key[k, 11];
 
 							// Bits are written to the joy fields only while a button is held;
 							// icade_joy_mem records the hit either way. Only action 1 sets the
@@ -483,7 +483,7 @@ public partial class gameSystem
 				int push = (int)sys_button_key[dat_idx, 11];
 				// A bit index of 0 gives no bit, so bit 0 can never be produced here.
 				if( push != 0 ) {
-					joy = 1 << push;
+					joy = 1L << push;
 				}
 			}
 		}
