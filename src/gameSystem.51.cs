@@ -231,7 +231,7 @@ public partial class gameSystem {
                 if (!app.ev_atk_flg) {
                     app.btl_chr_turn[btl_act_que_tbl[0]]++;
                     if (btl_act_que_tbl[0] >= btl_ply_max) {
-                        if (app.scr_hensu[519] == 0x59 && app.scr_hensu[519] == 0x5F) {
+                        if (app.scr_hensu[519] == 0x59 || app.scr_hensu[519] == 0x5F) {
                             if (btl_act_que_tbl[0] == btl_ply_max + 1) { 
                                 for (i = btl_ply_max; i < app.btl_chr_max; i++) {
                                     if (app.btl_chr_hp[i] <= 0) { app.btl_chr_death_turn[i - btl_ply_max] += 1; }
