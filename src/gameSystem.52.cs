@@ -62,7 +62,7 @@ public partial class gameSystem
                     // the enemy non-death flag.
                     if ((dam != 0) && (((ace_soubi_chk(app, tag, 249) != 0)) || ((non_death_chk(app, tag) != 0))) == false)
                     {
-                        app.dam_keep_tbl[tag] += dam;
+                        app.dam_keep_tbl[tag] += (dam * -1);
                         if (app.btl_chr_hp[tag] <= app.dam_keep_tbl[tag])
                         {
                             ++app.over_kill_num[tag];
