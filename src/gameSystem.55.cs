@@ -1363,6 +1363,7 @@ public partial class gameSystem  {
                         // scr_hensu[268].
                         if (app.gchr_hp[0] == 0)
                         {
+                            app.scr_idx += 2;
                             break;
                         }
                         efe_wait_set(app, 1);
