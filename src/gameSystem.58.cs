@@ -895,6 +895,7 @@ public partial class gameSystem
 			bool flag = msg[i] == '%';
 			if (flag)
 			{
+				i++;
 				while (i < num)
 				{
 					bool flag2 = msg[i] == '%';
