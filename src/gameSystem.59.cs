@@ -555,8 +555,10 @@ public partial class gameSystem
         // They are added to menu_idx_start, so the same key picks a different row on each page.
         if ((app.joyCnt & 1225L) == 0L && (app.joyTrg & 58720256L) != 0L) {
             idx=(int)app.menu_idx_start + get_sc_key_idx(app.joyTrg & 58720256L);
-            app.menu_csr=(sbyte)idx;
-            picked=1;
+            if (idx < max) {
+                app.menu_csr=(sbyte)idx;
+                picked=1;
+            }
         }
         if ((app.joyTrg & 1024L) != 0L || picked != 0) {
             this.snd_req_sub(app, 17, 1);
