@@ -28,8 +28,8 @@ public class sysFile
 		}
 		try
 		{
-			// OpenOrCreate does not truncate, so a longer existing file keeps its old tail.
-			fileStream = new FileStream(GlobalState.app_dir + fname, FileMode.OpenOrCreate, FileAccess.Write);
+			// Create truncates, so a longer existing file does not keep its old tail.
+			fileStream = new FileStream(GlobalState.app_dir + fname, FileMode.Create, FileAccess.Write);
 			fileStream.Write(buf, 0, size);
 		}
 		catch (Exception ex)
