@@ -1102,10 +1102,10 @@ public partial class gameSystem
                                 {
                                     app.sftKeyChg2 = 0;
                                     // In skill mode the list is rebuilt from the member's own
-                                    // entries, keeping only negative values.
+                                    // entries, keeping only non-negative values.
                                     for (idx = 0; idx < app.scr_hensu[1289 + app.scr_hensu[269 + app.show_chr]]; idx++)
                                     {
-                                        if (app.scr_hensu[1293 + idx + app.scr_hensu[269 + app.show_chr] * 94] < 0)
+                                        if (app.scr_hensu[1293 + idx + app.scr_hensu[269 + app.show_chr] * 94] >= 0)
                                         {
                                             app.have_item_list_idx[app.have_item_list_max] = (short)idx;
                                             app.have_item_list[app.have_item_list_max++] = app.scr_hensu[1293 + idx + app.scr_hensu[269 + app.show_chr] * 94];
