@@ -119,6 +119,16 @@ public class EventTests : IDisposable
 	}
 
 	[Fact]
+	public void ItemCodeForItemZeroGivesTheItemTheScriptVariableHolds()
+	{
+		app.scr_hensu[538] = 7;
+		Message("%i00%\\E");
+		Step();
+		Step();
+		Assert.Equal((1, 7), ((int)app.scr_flg[560 + 7], (int)app.scr_hensu[1142]));   // counted and in the owned list
+	}
+
+	[Fact]
 	public void InnRestoresHpAndSp()
 	{
 		Call("sint_set", app, app.scr_hensu, 298, 100);   // max HP

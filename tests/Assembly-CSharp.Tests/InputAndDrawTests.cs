@@ -372,5 +372,20 @@ public class InputAndDrawTests : IDisposable
         GSYS.webViewExit();
         Call(sys, "webViewCtrl");
         Assert.False(view.visible);
+        Assert.Null(host.GetComponent<WebViewObject>());   // gone, so the next page does not add a second one
+    }
+
+    [Fact]
+    public void PadCursorRightOfTheLastOfTenButtonsInARowWrapsToTheFirst()
+    {
+        gameSystem gs = Game();
+        gs.check_key_dim_y = 1;
+        for (int x = 0; x < 10; x++)
+        {
+            gs.check_key_dim_tbl[x][0] = x;
+        }
+        gs.check_dim_key_csr_x = 9;
+        Call(gs, "dim_key_csr_move", 1, 0);
+        Assert.Equal(0, gs.check_dim_key_csr_x);
     }
 }

@@ -271,6 +271,25 @@ public class SaveAndFieldTests : IDisposable
 	}
 
 	[Fact]
+	public void WarpWithNoLeadCharacterIsSkippedWithItsOperand()
+	{
+		byte[] code = { 33, 1, 0, 24, 47, 1, 3, 0, 0 };   // warp to map 1, var 303 = 3, end
+		code.Select(b => (sbyte)b).ToArray().CopyTo(app.scr_data, 0);
+		app.scr_msg_idx = -1;
+		app.eveChrCnt = 0;
+		app.gchr_hp[0] = 0;
+		Call("run_scr", app);
+		Assert.Equal((0, 3), ((int)app.worpFlg, (int)app.scr_hensu[303]));
+	}
+
+	[Fact]
+	public void AngleToAPointAboveIsTakenOnItsOwnSide()
+	{
+		Assert.Equal((short)37, Call("sub_deg_get", app, 0, 0, 4, -3));
+		Assert.Equal((short)143, Call("sub_deg_get", app, 0, 0, -4, -3));
+	}
+
+	[Fact]
 	public void EventScriptSetsFlagsAndVariablesComputesJumpsAndReturns()
 	{
 		byte[] code =
