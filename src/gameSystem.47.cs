@@ -342,8 +342,8 @@ public partial class gameSystem
 		int result = 0;
 		if (app.scr_hensu[267] != 0)
 		{
-			// The player is skipped while either scr_hensu[540] or scr_hensu[661] is set. Line 179
-			// sets 661 from equipment 207.
+			// The player is skipped while either scr_hensu[540] or scr_hensu[661] is set.
+			// ootaka_soubi_chk sets 661 from equipment 207.
 			if (cidx != 0 || (app.scr_hensu[540] == 0 && app.scr_hensu[661] == 0))
 			{
 				yuka = app.map_data[(int)app.gchr_x[cidx] / gameSystem.KEY_DIR_7]
@@ -683,7 +683,7 @@ public partial class gameSystem
 		sbyte grayFlg = 0;
 		rate = emy_draw_rate_get(app, idx);
 		// In target selection (phase 7), enemies that the current command cannot hit are drawn
-		// greyed. Line 843 restores normal drawing after the sprite.
+		// greyed. The end of this method restores normal drawing after the sprite.
 		if (app.btl_pha == 7 && (app.btl_chr_flg2[idx] & 2) == 0)
 		{
 			if (app.btl_com_dat == 1

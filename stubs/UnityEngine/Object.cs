@@ -20,11 +20,11 @@ namespace UnityEngine
 		public override bool Equals(object o) => o is Object other ? this == other : o == null && !Alive(this);
 		public override int GetHashCode() => base.GetHashCode();
 
-		// Destroys at once rather than at the end of the frame.
 		// Every enabled object of type T on the active objects of the scene, in the order they were made.
 		public static T[] FindObjectsOfType<T>() where T : Component =>
 			GameObject.scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 
+		// Destroys at once rather than at the end of the frame.
 		public static void Destroy(Object obj)
 		{
 			if (Alive(obj))
