@@ -104,8 +104,8 @@ public partial class gameSystem
     public short[] help_00_ptn = new short[22 * 4 + 1];
 
     // Options 0..12: choice row of opt_dat_str, sys_save slot (-1 for the two actions, as the
-    // defaults in gameSystem.16.cs and the option reset show), and the wrap limit (option 0
-    // steps by 10).
+    // defaults in gameSystem.CanvasPaintAndPoints.cs and the option reset show), and the wrap
+    // limit (option 0 steps by 10).
     public sbyte[] opt_dat_idx = new sbyte[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 };
     public sbyte[] sys_sav_tbl = new sbyte[] { 1, 4, 5, 11, 10, 9, 8, KEY_DIR_MOVE, KEY_DIR_15, KEY_DIR_16, -1, KEY_DIR_0, -1 };
     public int[] opt_idx_cnt = new int[] { 110, 2, 2, 2, 9, 2, 2, 4, 3, 2, 1, 4, 1 };

@@ -2,7 +2,8 @@
 public partial class gameSystem
 {
     // Key indices: entry i of key_idx_flg_tbl is the flag of index i, and _KEY_DIR_x is the bit
-    // 1L << KEY_DIR_x (KEY_DIR_n = n + 13, as gameSystem.28.cs and icade_key_code_tbl show).
+    // 1L << KEY_DIR_x (KEY_DIR_n = n + 13, as gameSystem.FieldPlayerAndScript.cs and
+    // icade_key_code_tbl show).
     public const int KEY_DIR_0 = 13;
     public const int KEY_DIR_5 = 18;
     public const int KEY_DIR_6 = 19;

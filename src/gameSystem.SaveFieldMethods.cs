@@ -35,7 +35,8 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Bit bit (from 1) of the size shorts from idx, low bit of the first short first: the pair at
-	/// 557 that gameSystem.32.cs reads as one mask shows the order. Outside the field it reads 0.
+	/// 557 that gameSystem.MenuControl.cs reads as one mask shows the order. Outside the field it
+	/// reads 0.
 	/// </summary>
 	private int sint_bit_get(GameLib app, short[] dat, int idx, int size, int bit)
 	{
@@ -429,10 +430,10 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Reads the map's own warps into map_worp (pack mbin3_): 10 bytes per warp as gameSystem.58.cs
-	/// reads them (cell x, y, facing, size x, y, target x, y, -, target size x, y). They are made
-	/// into warp characters once per map, so map_worp_make_flg starts over. On the field map the
-	/// cells move with the 12-cell border.
+	/// Reads the map's own warps into map_worp (pack mbin3_): 10 bytes per warp as
+	/// gameSystem.ScriptCommands.cs reads them (cell x, y, facing, size x, y, target x, y, -,
+	/// target size x, y). They are made into warp characters once per map, so map_worp_make_flg
+	/// starts over. On the field map the cells move with the 12-cell border.
 	/// </summary>
 	private void map_worp_get(GameLib app, int map_num, int pla_num)
 	{
@@ -459,10 +460,10 @@ public partial class gameSystem
 	/// (msg_game_set) until 246 is 1. It is taken once (246 becomes 3): by the shop the script
 	/// built in 537, which select_shop_item ends so, else by a screen, which takes the input until
 	/// it leaves with 246 = 1, 247 = 0. Screens, after the key window's list in
-	/// gameSystem.14.cs: 3 item input, 5 dojo, 6 point shop review, 7 arena, 8 orb fusion, 9 point
-	/// shop. Any other g is a battle against group p (519) on field f, as btl_main and
-	/// paint_battle_exit read 246 and 247, whose end sets 246 to 1. Otherwise the scroll follows
-	/// the view character and the map is drawn; cock_disp draws the cptDrw layers.
+	/// gameSystem.TouchInputAndGameLoop.cs: 3 item input, 5 dojo, 6 point shop review, 7 arena, 8
+	/// orb fusion, 9 point shop. Any other g is a battle against group p (519) on field f, as
+	/// btl_main and paint_battle_exit read 246 and 247, whose end sets 246 to 1. Otherwise the
+	/// scroll follows the view character and the map is drawn; cock_disp draws the cptDrw layers.
 	/// </summary>
 	private void paint_scr(GameLib app)
 	{

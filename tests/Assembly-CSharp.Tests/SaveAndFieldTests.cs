@@ -49,12 +49,13 @@ public class SaveAndFieldTests : IDisposable
 		Call("sint_add", app, h, 242, -5000);
 		Assert.Equal(65000, Sint(h, 242));
 		Call("sint_add", app, h, 242, 600);
-		// Low word first, as the load list reads gold back (gameSystem.24.cs).
+		// Low word first, as the load list reads gold back (gameSystem.ScreenRoutine.cs).
 		Assert.Equal(65600, (h[243] & 0xffff) << 16 | (h[242] & 0xffff));
 		Assert.Equal(0, (int)Call("sint_cmp", app, h, 242, 65600));
 		Assert.Equal(-1, (int)Call("sint_cmp", app, h, 242, 65601));
 		Assert.Equal(1, (int)Call("sint_cmp", app, h, 242, 65599));
-		// Experience to the next level may pass below 0 (gameSystem.40.cs caps it after the add).
+		// Experience to the next level may pass below 0 (gameSystem.EncounterMapNameAndItemLists.cs
+		// caps it after the add).
 		Call("sint_set", app, h, 668, 3);
 		Call("sint_add", app, h, 668, -5);
 		Assert.Equal(-2, Sint(h, 668));
@@ -71,7 +72,7 @@ public class SaveAndFieldTests : IDisposable
 		}
 		Call("sint_bit_set", app, h, at, 2, 5, 1);
 		Call("sint_bit_set", app, h, at, 2, 5, 0);
-		// The mask gameSystem.32.cs builds from the pair: chest idx is bit idx.
+		// The mask gameSystem.MenuControl.cs builds from the pair: chest idx is bit idx.
 		int mask = (int)((h[at + 1] << 16) & 0xffff0000L | h[at] & 0xffff);
 		Assert.Equal(1 << 0 | 1 << 15 | 1 << 16, mask);
 		Assert.Equal(1, (int)Call("sint_bit_get", app, h, at, 2, 16));
@@ -83,7 +84,7 @@ public class SaveAndFieldTests : IDisposable
 		Assert.Equal(0, (int)Call("sint_bit_get", app, h, at, 2, 33));
 	}
 
-	// Writes the running game to slot as the save menu does (gameSystem.17.cs).
+	// Writes the running game to slot as the save menu does (gameSystem.ScreenPhases.cs).
 	private int SaveSlot(int slot)
 	{
 		Call("data_move_byte2byte", app.any_buff, app.scr_flg, 0, 0, 901);
