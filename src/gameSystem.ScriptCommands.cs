@@ -826,8 +826,7 @@ public partial class gameSystem
 		int i = 0;
 		while (i < num)
 		{
-			bool flag = msg[i] == 'T' && i + 1 < num && msg[i + 1] == '(';
-			if (flag)
+			if (msg[i] == 'T' && i + 1 < num && msg[i + 1] == '(')
 			{
 				break;
 			}
@@ -865,14 +864,12 @@ public partial class gameSystem
 		int i = 0;
 		while (i < num)
 		{
-			bool flag = msg[i] == '%';
-			if (flag)
+			if (msg[i] == '%')
 			{
 				while (i < num)
 				{
 					ret_msg.Append(msg.Substring(i, 1));
-					bool flag2 = msg[i] == ')';
-					if (flag2)
+					if (msg[i] == ')')
 					{
 						break;
 					}
@@ -892,14 +889,12 @@ public partial class gameSystem
 		int i = 0;
 		while (i < num)
 		{
-			bool flag = msg[i] == '%';
-			if (flag)
+			if (msg[i] == '%')
 			{
 				i++;
 				while (i < num)
 				{
-					bool flag2 = msg[i] == '%';
-					if (flag2)
+					if (msg[i] == '%')
 					{
 						break;
 					}
