@@ -676,7 +676,6 @@ public partial class gameSystem
         // 800x480 gives 1.6 and 1.5, so 1.5, a 1200x720 view and a 40 px side bar.
         float scaleX = (float)this.camera.pixelWidth / this.disp_width;
         float scaleY = (float)this.camera.pixelHeight / this.disp_height;
-        bool flag = true;
         this.gcam.camera.ResetWorldToCameraMatrix();
         this.gcam.camera.ResetProjectionMatrix();
         this.gcam.camera.depth = (float)this.cam_layer;
@@ -689,12 +688,9 @@ public partial class gameSystem
         float viewH = this.disp_height * this.view_scale;
         float viewX = ((float)this.camera.pixelWidth - viewW) / 2f;
         float viewY = ((float)this.camera.pixelHeight - viewH) / 2f;
-        if (flag)
-        {
-            this.gcam.camera.rect = new Rect(viewX / (float)this.camera.pixelWidth, viewY / (float)this.camera.pixelHeight, viewW / (float)this.camera.pixelWidth, viewH / (float)this.camera.pixelHeight);
-            // Orthographic half-height in game pixels, so one unit is one display pixel at zoom 1.
-            this.gcam.camera.orthographicSize = this.disp_height / 2f / zoom;
-        }
+        this.gcam.camera.rect = new Rect(viewX / (float)this.camera.pixelWidth, viewY / (float)this.camera.pixelHeight, viewW / (float)this.camera.pixelWidth, viewH / (float)this.camera.pixelHeight);
+        // Orthographic half-height in game pixels, so one unit is one display pixel at zoom 1.
+        this.gcam.camera.orthographicSize = this.disp_height / 2f / zoom;
         this.view_x = viewX;
         this.view_y = viewY;
         this.gcam.camera.orthographic = true;
