@@ -13,15 +13,15 @@ public partial class gameSystem {
         int num2 = 1;
         int num3 = 1;
         int num4 = 1;
-        bool flag = false;
-        bool flag2 = false;
-        bool flag3 = false;
-        bool flag4 = false;
-        bool flag5 = false;
+        bool itemDropped = false;
+        bool noRewards = false;
+        bool wasFloating = false;
+        bool commonDropped = false;
+        bool rareRoll = false;
         // Flag bit 4 on a monster is captured here because btl_chr_clear below wipes it; it is
         // restored at the end so the flag survives death.
         if(idx >= btl_ply_max && (app.btl_chr_flg2[idx] & 4) != 0) {
-            flag3 = true;
+            wasFloating = true;
         }
         // When the defeated fighter is the one currently acting, its combo, auto and double-action
         // state are dropped so they do not carry over to the next actor.
@@ -31,10 +31,10 @@ public partial class gameSystem {
             app.auto_kinshi_flg = false;
             app.action_two_flg[idx] = false;
         }
-        // Bit 33554432 is saved before clearing for the same reason as flag3. It also suppresses
-        // all rewards below.
+        // Bit 33554432 is saved before clearing for the same reason as wasFloating. It also
+        // suppresses all rewards below.
         if((app.btl_chr_flg[idx] & 33554432) != 0) {
-            flag2 = true;
+            noRewards = true;
         }
         // The kept effect is killed before the early return so a chest conversion never leaves it
         // on screen.
@@ -103,7 +103,7 @@ public partial class gameSystem {
                 app.back_cnt--;
             }
             area_data_del(app, idx);
-            if(!app.hoshoku_flg && !flag2) {
+            if(!app.hoshoku_flg && !noRewards) {
                 int num5 = 0;
                 int num6 = 0;
                 // Base experience comes from column KEY_DIR_0 and gold from column 14. The "* 100
@@ -218,26 +218,19 @@ public partial class gameSystem {
                     // KEY_DIR_2 drop comes with two-thirds chance, and the KEY_DIR_3 drop is the
                     // fallback.
                     if(NextRandom(app) % 100 < app.rare_percentage_up) {
-                        flag5 = true;
+                        rareRoll = true;
                     }
-                    sbyte b;
-                    if(!flag5) {
+                    if(!rareRoll) {
                         if(!app.btl_esc_flg) {
                             // Without btl_esc_flg a drop is guaranteed. Column KEY_DIR_3 is
                             // preferred when the tier is nonzero, otherwise column KEY_DIR_2 is
                             // used.
                             if(app.scr_hensu[665] != 0 && app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3] != -1) {
-                                short[] array = app.getItem;
-                                b = app.get_item_cnt;
-                                app.get_item_cnt = (sbyte)(b + 1);
-                                array[(int)b] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3];
-                                flag = true;
+                                app.getItem[app.get_item_cnt++] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3];
+                                itemDropped = true;
                             } else if(app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2] != -1) {
-                                short[] array2 = app.getItem;
-                                b = app.get_item_cnt;
-                                app.get_item_cnt = (sbyte)(b + 1);
-                                array2[(int)b] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2];
-                                flag = (flag4 = true);
+                                app.getItem[app.get_item_cnt++] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2];
+                                itemDropped = commonDropped = true;
                             }
                         } else {
                             // With btl_esc_flg set, the drop chance is 10% scaled by tier: 5, 10,
@@ -253,45 +246,30 @@ public partial class gameSystem {
                             if(NextRandom(app) % 100 < i2) {
                                 if(NextRandom(app) % 100 < KEY_DIR_ANA_ALL) {
                                     if(NextRandom(app) % 100 < 10 && app.scr_hensu[665] != 0 && app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3] != -1) {
-                                        short[] array3 = app.getItem;
-                                        b = app.get_item_cnt;
-                                        app.get_item_cnt = (sbyte)(b + 1);
-                                        array3[(int)b] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3];
-                                        flag = true;
+                                        app.getItem[app.get_item_cnt++] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3];
+                                        itemDropped = true;
                                     }
                                 } else if(app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2] != -1) {
-                                    short[] array4 = app.getItem;
-                                    b = app.get_item_cnt;
-                                    app.get_item_cnt = (sbyte)(b + 1);
-                                    array4[(int)b] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2];
-                                    flag = (flag4 = true);
+                                    app.getItem[app.get_item_cnt++] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2];
+                                    itemDropped = commonDropped = true;
                                 }
                             }
                         }
                     } else {
                         if(NextRandom(app) % 3 < 2 && app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2] != -1) {
-                            short[] array5 = app.getItem;
-                            b = app.get_item_cnt;
-                            app.get_item_cnt = (sbyte)(b + 1);
-                            array5[(int)b] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2];
-                            flag = (flag4 = true);
+                            app.getItem[app.get_item_cnt++] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2];
+                            itemDropped = commonDropped = true;
                         }
-                        if(!flag && app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3] != -1) {
-                            short[] array6 = app.getItem;
-                            b = app.get_item_cnt;
-                            app.get_item_cnt = (sbyte)(b + 1);
-                            array6[(int)b] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3];
-                            flag = true;
+                        if(!itemDropped && app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3] != -1) {
+                            app.getItem[app.get_item_cnt++] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_3];
+                            itemDropped = true;
                         }
                     }
                     // Equipment 246 worn by any member grants the KEY_DIR_2 item when it was not
                     // already dropped. This needs its own capacity check because earlier appends
                     // may have filled the list.
-                    if(app.get_item_cnt < KEY_DIR_MOVE && !flag4 && app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2] != -1 && all_ace_soubi_chk(app, 246) != 0) {
-                        short[] array7 = app.getItem;
-                        b = app.get_item_cnt;
-                        app.get_item_cnt = (sbyte)(b + 1);
-                        array7[(int)b] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2];
+                    if(app.get_item_cnt < KEY_DIR_MOVE && !commonDropped && app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2] != -1 && all_ace_soubi_chk(app, 246) != 0) {
+                        app.getItem[app.get_item_cnt++] = app.monster_dat_tbl[idx - btl_ply_max][KEY_DIR_2];
                     }
                     // num6 is reused as an item id from column 3. Its chance comes from the item
                     // table, plus a bonus when command 9 uses a skill with code 213. It is always
@@ -303,10 +281,7 @@ public partial class gameSystem {
                             i2 += (int)skill_data_tbl[app.skillIdxSta][11];
                         }
                         if(NextRandom(app) % 100 < i2 || !app.btl_esc_flg) {
-                            short[] array8 = app.getItem;
-                            b = app.get_item_cnt;
-                            app.get_item_cnt = (sbyte)(b + 1);
-                            array8[(int)b] = (short)num6;
+                            app.getItem[app.get_item_cnt++] = (short)num6;
                         }
                     }
                     Update_Counter(app, 650, 1);
@@ -439,10 +414,10 @@ public partial class gameSystem {
             // index, so the saved HP becomes 0.
             sint_set(app, app.scr_hensu, 278 + (app.scr_hensu[269 + idx] << 1), app.btl_chr_hp[idx]);
         }
-        if(flag2) {
+        if(noRewards) {
             app.btl_chr_flg[idx] |= 33554432;
         }
-        if(flag3) {
+        if(wasFloating) {
             app.btl_chr_flg2[idx] |= 4;
             app.btl_chr_stat[idx] |= -32768;
         }
