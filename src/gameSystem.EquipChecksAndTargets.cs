@@ -334,10 +334,7 @@ public partial class gameSystem
 		app.use_zoku_max = 0;
 		if (app.scr_hensu[330 + chr] != -1)
 		{
-			short[] array = app.use_zoku_tbl;
-			int num;
-			app.use_zoku_max = (short)((num = app.use_zoku_max) + 1);
-			array[num] = 1;
+			app.use_zoku_tbl[app.use_zoku_max++] = 1;
 		}
 	}
 	/// <summary>
