@@ -763,7 +763,7 @@ public partial class gameSystem
 				             );
 			}
 		}
-		// Shadow offsets are reset so that the sprite's vertical offset is computed on its own.
+		// Shadow offsets are reset so that the sprite's offsets are computed on their own.
 		ofsY = 0;
 		h = 0;
 		if (app.monster_dat_tbl[idx - btl_ply_max][1] == 6)

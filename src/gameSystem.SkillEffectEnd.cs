@@ -855,9 +855,9 @@ public partial class gameSystem {
                           // hit_dam stays 0 for variant 2 and for variant 1. Those paths therefore
                           // neither add to dam_keep_tbl nor bump the combo through this line.
                           app.btl_damage_point = hit_dam;
-                          // The overkill tally is skipped when the target has equipment 249 or
-                          // non_death_chk is set. It increments only when the pending damage
-                          // reaches the current HP.
+                          // The overkill tally is skipped for variants 1 and 2 and when the
+                          // target has equipment 249 or non_death_chk is set. It increments only
+                          // when the pending damage reaches the current HP.
                           if ( this.skill_data_tbl[app.skillIdxSta][11] != 1 && this.skill_data_tbl[app.skillIdxSta][11] != 2 && this.ace_soubi_chk( app , idx , 249 ) == 0 && this.non_death_chk( app , idx ) == 0 ) {
                             app.dam_keep_tbl[idx] += app.btl_damage_point * -1;
                             if ( app.btl_chr_hp[idx] <= app.dam_keep_tbl[idx] ) {
