@@ -265,8 +265,8 @@ public partial class gameSystem
 	{
 		int		i;
 		GameLib	f = gameLibWork;
-		// Default button assignment for save slots 102..106; the -1 end marker is not copied.
-		short[] data = {9, 11, 4, 8, 10, -1};
+		// Default button assignment for save slots 102..108; the -1 end marker is not copied.
+		short[] data = {9, 11, 4, 8, 10, 5, 6, -1};
 
 		for( i = 0; data[i] != -1; i++ ) {
 			f.sys_save[102+i] = (sbyte)data[i];
@@ -288,8 +288,7 @@ public partial class gameSystem
 			ret = true;
 		}
 		else{
-			// Checks slots 102..108, but the defaults above fill only 102..106; a zero in 107 or
-			// 108 still reports that initialisation is needed.
+			// A zero in any of slots 102..108 reports that initialisation is needed.
 			for( i = 102; i <= 108; i++ ) {
 				if( f.sys_save[i] == 0 ) {
 					ret = true;

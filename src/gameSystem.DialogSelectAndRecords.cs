@@ -99,14 +99,13 @@ public partial class gameSystem
         _setSoftLabel(app, 1, "");
         _setSoftLabel(app, 0, "");
 
-        // Unless bstr is "rewrite", astr stays empty, so only the sub lines are drawn.
         if (bstr == "rewrite")
         {
             astr = app.diaStr;
         }
         else
         {
-            app.diaStr = bstr;
+            astr = app.diaStr = bstr;
         }
         if (app.diaSubStr.Length > 0)
         {

@@ -217,7 +217,7 @@ public partial class gameSystem
         }
         x += this.sys_2d_ofs_x;
         y += this.sys_2d_ofs_y;
-        this.drawRect(x, y, w, h);
+        this.drawRect(x, y, w, h, this.req_col2);
     }
     private short get_s_data_buff(byte[] buff, int pos)
     {

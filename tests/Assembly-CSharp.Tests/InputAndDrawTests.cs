@@ -248,6 +248,28 @@ public class InputAndDrawTests : IDisposable
         Assert.Equal(3, gs.req_cnt);
     }
 
+    [Fact]
+    public void RectangleIsQueuedAsFourLinesAtTheScreenOffset()
+    {
+        gameSystem gs = Game();
+        gs.draw_pos_bai_flg = 1;
+        gs.sys_2d_ofs_x = 5;
+        gs.sys_2d_ofs_y = 7;
+        gs.GetType().GetMethod("drawRect", BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(float), typeof(float), typeof(float), typeof(float) })
+            .Invoke(gs, new object[] { 10f, 20f, 30f, 40f });
+        Assert.Equal(4, gs.req_cnt);
+        Assert.Equal(new Vector3(25f, 47f, 0f), gameSystem.req_vert[0][0]);   // doubled, then offset
+    }
+
+    [Fact]
+    public void DialogDrawsItsTextOnTheFrameItIsGiven()
+    {
+        gameSystem gs = Game();
+        Call(gs, "dialog", gs.gameLibWork, "使用できません!");
+        var glyphs = Get<IDictionary>(gs, "font_str_req_dict").Values.Cast<object>();
+        Assert.Contains("使用できません!", string.Concat(glyphs.Select(g => Get<string>(g, "str"))));
+    }
+
     [Theory]
     [InlineData(305, 4, new[] { 10, 100, 5, 130, 0, 120, 3, 110 })]
     [InlineData(-7, 4, new[] { 7, 110, 11, 100 })]

@@ -36,6 +36,7 @@ public class StartTests
 		Player.Frame(prefab, started, new KeyCode[0], new Vector2(480f, 320f));
 		Frames(prefab, started, 20);
 		Assert.Equal(7, app.gamPha);
+		Assert.DoesNotContain((sbyte)0, app.sys_save[102..109]);   // each pad slot has its default button
 
 		// The title takes the first press of the key pad's confirm button (K down, P up) as a pick
 		// of "New Game" and the second as the choice.
